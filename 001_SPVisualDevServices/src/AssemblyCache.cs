@@ -34,4 +34,34 @@ namespace SPVisualDev.Services
         [MethodImpl(MethodImplOptions.PreserveSig)]
         int InstallAssembly(uint dwFlags, [MarshalAs(UnmanagedType.LPWStr)] string pszManifestFilePath, IntPtr pvReserved);
     }
+
+    /// <summary>
+    /// The global assembly cache, through fusion's IAssemblyCache.
+    /// </summary>
+    internal static class FusionInstall
+    {
+        private const uint IASSEMBLYCACHE_INSTALL_FLAG_FORCE_REFRESH = 2;
+        private const uint IASSEMBLYCACHE_UNINSTALL_DISPOSITION_UNINSTALLED = 1;
+        private const uint IASSEMBLYCACHE_UNINSTALL_DISPOSITION_ALREADY_UNINSTALLED = 3;
+
+        [DllImport("fusion.dll")]
+        private static extern int CreateAssemblyCache(out IAssemblyCache ppAsmCache, int reserved);
+
+        public static void AddAssemblyToCache(string assemblyFilePath)
+        {
+            IAssemblyCache cache;
+            Marshal.ThrowExceptionForHR(CreateAssemblyCache(out cache, 0));
+            Marshal.ThrowExceptionForHR(cache.InstallAssembly(IASSEMBLYCACHE_INSTALL_FLAG_FORCE_REFRESH, assemblyFilePath, IntPtr.Zero));
+        }
+
+        public static void RemoveAssemblyFromCache(string assemblyDisplayName)
+        {
+            IAssemblyCache cache;
+            uint disposition;
+            Marshal.ThrowExceptionForHR(CreateAssemblyCache(out cache, 0));
+            Marshal.ThrowExceptionForHR(cache.UninstallAssembly(0, assemblyDisplayName, IntPtr.Zero, out disposition));
+            if (disposition != IASSEMBLYCACHE_UNINSTALL_DISPOSITION_UNINSTALLED && disposition != IASSEMBLYCACHE_UNINSTALL_DISPOSITION_ALREADY_UNINSTALLED)
+                throw new Exception("Assembly '" + assemblyDisplayName + "' could not be removed from the global assembly cache (disposition " + disposition + ").");
+        }
+    }
 }

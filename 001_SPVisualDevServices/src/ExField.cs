@@ -78,8 +78,8 @@ namespace SPVisualDev.Services
                 {
                     // The field is looked up again by its display title, so the node carries no
                     // reference to the live object, only the title and parent URL that were
-                    // serialized.
-                    SPField _Field = _Web.Fields[this.Title];
+                    // serialized. A parent URL other than the web's own is a list root folder.
+                    SPField _Field = String.Compare(_Web.Url, this.ParentUrl, true) == 0 ? _Web.Fields[this.Title] : _Web.GetList(this.ParentUrl).Fields[this.Title];
                     if (!UseSPObjectModel)
                         return Common.GetPropertiesFromObject(_Field);
                     return _Field;
@@ -99,10 +99,10 @@ namespace SPVisualDev.Services
             {
                 ExField _newField = new ExField();
                 _newField.Title = _Field.Title;
-                // Fields of a list resolve against the list's parent web, and site fields against
+                // Fields of a list resolve against the list's root folder, and site fields against
                 // the collection's own web; GetProperties later reopens this URL and searches that
-                // web's Fields by title.
-                _newField.ParentUrl = collection.List == null ? collection.Web.Url : collection.List.ParentWeb.Url;                
+                // list's or web's Fields by title.
+                _newField.ParentUrl = collection.List == null ? collection.Web.Url : collection.List.ParentWeb.Site.MakeFullUrl(collection.List.RootFolder.ServerRelativeUrl);
 
                 _newField.BrowseToURLs = new Dictionary<string, Uri>();
                 // The list ID is added to the edit link only for list fields; without it the page
@@ -193,7 +193,7 @@ namespace SPVisualDev.Services
                 {
                     // Farm features come from the web service found with an empty name among the
                     // local farm's servers, so no parent URL is needed for this scope.
-                    var _Server = SPFarm.Local.Servers.GetValue<SPWebService>(string.Empty);
+                    var _Server = SPWebService.ContentService;
                     _Collection = _Server.Features;
                 }
                 else if (this.Scope == "WebApplication")

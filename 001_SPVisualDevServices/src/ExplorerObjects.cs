@@ -786,6 +786,7 @@ namespace SPVisualDev.Services
                 if (Parent is SPList)
                 {
                     SPList list = Parent as SPList;
+                    feature.ParentObjectType = typeof(ExList).Name;
                     // MakeFullUrl turns the server-relative root folder path into an absolute URL,
                     // which new SPSite and GetList later accept as ParentUrl.
                     feature.ParentUrl = list.ParentWeb.Site.MakeFullUrl(list.RootFolder.ServerRelativeUrl);
@@ -799,6 +800,7 @@ namespace SPVisualDev.Services
                 else if (Parent is SPWeb)
                 {
                     SPWeb web = Parent as SPWeb;
+                    feature.ParentObjectType = typeof(ExWeb).Name;
                     feature.ParentUrl = web.Url;
                     feature.BrowseToURLs.Add("Browse to", new Uri(web.Url +
                         "/_layouts/ManageContentType.aspx?ctype=" + SPEncode.UrlEncode(contentType.Id.ToString())));

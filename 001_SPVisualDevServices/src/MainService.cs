@@ -776,14 +776,15 @@ namespace SPVisualDev.Services
         /// This returns the full path of RelativePath under BaseDir, or throws when it resolves
         /// anywhere else. For example, base "C:\Temp\" becomes "C:\Temp". "a.wsp" gives
         /// "C:\Temp\a.wsp", "..\Windows\x" gives "C:\Windows\x" and is rejected. The trailing
-        /// backslash in the prefix check also rejects a sibling folder such as "C:\TempX\a".
+        /// separator in the prefix check also rejects a sibling folder such as "C:\TempX\a". The
+        /// platform's separator is used, since GetFullPath returns paths with it.
         /// </summary>
-        private static string CombineWithinFolder(string BaseDir, string RelativePath)
+        internal static string CombineWithinFolder(string BaseDir, string RelativePath)
         {
-            string FullBase = Path.GetFullPath(BaseDir).TrimEnd('\\');
+            string FullBase = Path.GetFullPath(BaseDir).TrimEnd(Path.DirectorySeparatorChar);
             string FullPath = Path.GetFullPath(FullBase + "\\" + RelativePath);
             if (!FullPath.Equals(FullBase, StringComparison.OrdinalIgnoreCase) &&
-                !FullPath.StartsWith(FullBase + "\\", StringComparison.OrdinalIgnoreCase))
+                !FullPath.StartsWith(FullBase + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
                 throw new UnauthorizedAccessException("Path '" + RelativePath + "' is outside of '" + BaseDir + "'.");
             return FullPath;
         }
