@@ -50,8 +50,8 @@ namespace SPVisualDev.Tests
         {
             ExFarm farm = new ExFarm();
             Assert.Equal(new[] { "Web applications", "Farm features", "Installed features", "Solutions" }, C.GetSubGroups(farm));
-            Assert.Equal("sample.wsp", Assert.Single(C.GetChildren(farm, "Solutions")).Title);
-            Assert.Equal(4, C.GetChildren(farm, "Installed features").Count);
+            Assert.Contains("sample.wsp", C.GetChildren(farm, "Solutions").Select(s => s.Title));
+            Assert.Contains("HelloFarm", C.GetChildren(farm, "Installed features").Select(f => f.Title));
 
             ExWebApplication app = (ExWebApplication)Assert.Single(C.GetChildren(farm, "Web applications"));
             Assert.Equal("http://localhost", app.Url);

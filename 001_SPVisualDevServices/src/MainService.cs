@@ -193,10 +193,12 @@ namespace SPVisualDev.Services
                 }
                 finally
                 {
-                    // The renamed copy is removed whether deployment succeeded or threw. The
-                    // original upload under TempWSPFileName is left in place.
+                    // The renamed copy and the original upload under TempWSPFileName are removed
+                    // whether deployment succeeded or threw.
                     if (System.IO.File.Exists(WSPPath))
                         System.IO.File.Delete(WSPPath);
+                    if (System.IO.File.Exists(TempWSPPath))
+                        System.IO.File.Delete(TempWSPPath);
                 }
             }
             catch (Exception ex)
@@ -319,13 +321,13 @@ namespace SPVisualDev.Services
                 //get temporary path
                 string TempDirPath = System.IO.Path.GetTempPath();
                 string TempBinPath = CombineWithinFolder(TempDirPath, TempBinFileName);
+                string BinPath = CombineWithinFolder(TempDirPath, BinFileName);
 
                 try
                 {
                     CheckIfFarmAdminPerm();
 
                     //copy to environment
-                    string BinPath = CombineWithinFolder(TempDirPath, BinFileName);
                     // Operation 0 means install and any other value means remove. Only an install
                     // needs the uploaded file, which is moved, not copied, from its temp name to
                     // BinFileName.
@@ -438,13 +440,14 @@ namespace SPVisualDev.Services
                 }
                 finally
                 {
-                    // Cleanup errors are swallowed so they cannot hide the real result. After a
-                    // successful install the upload has already been moved away, so nothing is
-                    // left to delete.
+                    // Cleanup errors are swallowed so they cannot hide the real result. The upload,
+                    // or its renamed copy once an install has moved it, is deleted.
                     try
                     {
                         if (System.IO.File.Exists(TempBinPath))
                             System.IO.File.Delete(TempBinPath);
+                        if (System.IO.File.Exists(BinPath))
+                            System.IO.File.Delete(BinPath);
                     }
                     catch { }
                 }
