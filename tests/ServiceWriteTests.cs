@@ -104,7 +104,7 @@ namespace SPVisualDev.Tests
             // the worker's part, as MainService runs it
             string wsp = Path.Combine(F.Root, "demo.wsp");
             File.WriteAllText(wsp, "wsp");
-            using (AppDomainCreator<Worker> ADCW = new AppDomainCreator<Worker>())
+            using (AppDomainCreator<Services.Worker> ADCW = new AppDomainCreator<Services.Worker>())
             {
                 Assert.True(ADCW.Worker.DeployWSP(wsp, new[] { "http://localhost" }, true), ADCW.Worker.LastErrorMsg);
                 Assert.True(ADCW.Worker.DeployWSP(wsp, null, false), ADCW.Worker.LastErrorMsg);
@@ -135,7 +135,7 @@ namespace SPVisualDev.Tests
             Assert.Contains("fusion.dll", Fault(() => C.BinInstall("Demo.dll", upload, "Demo, Version=1.0.0.0", true, 0, null)));
             Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), "Demo.dll")));
 
-            using (AppDomainCreator<Worker> ADCW = new AppDomainCreator<Worker>())
+            using (AppDomainCreator<Services.Worker> ADCW = new AppDomainCreator<Services.Worker>())
             {
                 string gac = ADCW.Worker.GetGacPathForAssembly(typeof(XElement).Assembly.FullName);
                 Assert.True(File.Exists(Path.Combine(gac, "System.Xml.Linq.dll")), gac);

@@ -819,7 +819,7 @@ namespace SPVisualDev.Services
             }
         }
 
-        static void WriteStreamToFile(Stream SourceStream, string DestinationFile)
+        public static void WriteStreamToFile(Stream SourceStream, string DestinationFile)
         {
             // The 32 KB buffer is used both by the file stream and as the chunk size for each
             // read.

@@ -18,6 +18,11 @@ using System.Runtime.CompilerServices;
 using System.Reflection;
 using System.Security;
 using System.Security.Policy;
+using System.Security.Cryptography;
+using System.Text;
+using SPVisualDev.Services;
+using SPVisualDev.VSAddin;
+using SPVisualDev.VSAddin.Dialogs;
 
 namespace SPVisualDev
 {
@@ -1072,7 +1077,7 @@ namespace SPVisualDev
             // apart; the null check in MakeEntityClasses never sees null.
             if (project.Globals.get_VariableExists(C_GLOBAL_CONFIG_KEY_PREFIX + Key))
             {
-                string Value = project.Globals.get_VariableValue(C_GLOBAL_CONFIG_KEY_PREFIX + Key) as string;
+                string Value = project.Globals[C_GLOBAL_CONFIG_KEY_PREFIX + Key] as string;
                 if (string.IsNullOrEmpty(Value)) return string.Empty;
                 else return Value;
             }
@@ -1081,7 +1086,7 @@ namespace SPVisualDev
 
         public static void SetProjectGlobalConfigKey(EnvDTE.Project project, string Key, string Value, bool Persist)
         {
-            project.Globals.set_VariableValue(C_GLOBAL_CONFIG_KEY_PREFIX + Key, Value);
+            project.Globals[C_GLOBAL_CONFIG_KEY_PREFIX + Key] = Value;
             project.Globals.set_VariablePersists(C_GLOBAL_CONFIG_KEY_PREFIX + Key, Persist);
         }
 
@@ -1212,6 +1217,117 @@ namespace SPVisualDev
 
             }
             return null;
+        }
+
+        #endregion
+
+        #region Add-in services
+
+        /// <summary>
+        /// The connection to the SPVisualDev service of a project: the project's own deploy target,
+        /// else the solution's when that is another server. An empty address is this machine; with
+        /// no port set there, the service runs in process when the local farm can be reached.
+        /// </summary>
+        public static ConnectionDetailsStruct GetServiceConnection(SpecialProject project)
+        {
+            Func<string, string> setting = project.GetUserSettingsValue;
+            if (string.IsNullOrEmpty(setting("DeployTargetServerAddress")) && project.SpecialSolution.UseRemoteServer)
+                setting = project.SpecialSolution.GetUserSettingsValue;
+
+            ConnectionDetailsStruct connection = new ConnectionDetailsStruct();
+            connection.Address = setting("DeployTargetServerAddress") ?? "";
+            int.TryParse(setting("DeployTargetServerPort"), out connection.Port);
+            if (!string.IsNullOrEmpty(setting("DeployTargetServerUserName")))
+                connection.UserName = DecryptUsingKeyContainer(setting("DeployTargetServerUserName"));
+            if (!string.IsNullOrEmpty(setting("DeployTargetServerPassword")))
+                connection.Password = DecryptUsingKeyContainer(setting("DeployTargetServerPassword"));
+            connection.UseInProc = connection.Address == "" && connection.Port == 0 && !Connect.S_Client_Install && !SharePointLibrary.CheckIf32bitOn64();
+            return connection;
+        }
+
+        /// <summary>Opens the URL in the default browser; returns the browser's process id, 0 when none was started.</summary>
+        public static int LaunchBrowser(string url)
+        {
+            using (System.Diagnostics.Process browser = System.Diagnostics.Process.Start(url))
+                return browser == null ? 0 : browser.Id;
+        }
+
+        /// <summary>Encrypts a stored credential with the user's "SPVisualDev" RSA key container.</summary>
+        public static string EncryptUsingKeyContainer(string Text)
+        {
+            using (RSACryptoServiceProvider rsa = GetKeyContainer())
+                return Convert.ToBase64String(rsa.Encrypt(Encoding.UTF8.GetBytes(Text ?? string.Empty), true));
+        }
+
+        public static string DecryptUsingKeyContainer(string EncryptedText)
+        {
+            using (RSACryptoServiceProvider rsa = GetKeyContainer())
+                return Encoding.UTF8.GetString(rsa.Decrypt(Convert.FromBase64String(EncryptedText), true));
+        }
+
+        private static RSACryptoServiceProvider GetKeyContainer()
+        {
+            CspParameters parameters = new CspParameters();
+            parameters.KeyContainerName = "SPVisualDev";
+            return new RSACryptoServiceProvider(parameters);
+        }
+
+        /// <summary>True when the project references the assembly, whatever the case of its name.</summary>
+        public static bool HasAssemblyReferenced(Project project, string AssemblyName)
+        {
+            VSProject2 vsProject = (VSProject2)project.Object;
+            for (int i = 1; i <= vsProject.References.Count; i++)
+                if (string.Compare(vsProject.References.Item(i).Name, AssemblyName, true) == 0) return true;
+            return false;
+        }
+
+        public static bool ProjectHasKeyFileAssigned(Project project)
+        {
+            return string.Compare(Convert.ToString(project.Properties.Item("SignAssembly").Value), "True", true) == 0 &&
+                !string.IsNullOrEmpty(Convert.ToString(project.Properties.Item("AssemblyOriginatorKeyFile").Value));
+        }
+
+        /// <summary>
+        /// Builds the project in the active configuration. A failed build returns false when
+        /// ReturnFalseOnFailure is set, and throws otherwise.
+        /// </summary>
+        public static bool BuildProject(Project project, bool WaitForBuildToFinish, bool ReturnFalseOnFailure)
+        {
+            SolutionBuild build = project.DTE.Solution.SolutionBuild;
+            build.BuildProject(build.ActiveConfiguration.Name, project.UniqueName, WaitForBuildToFinish);
+            bool success = build.LastBuildInfo == 0;
+            if (!success && !ReturnFalseOnFailure) throw new Exception("Build of project '" + project.Name + "' failed.");
+            return success;
+        }
+
+        /// <summary>True when the class derives, at any depth, from a class of that name.</summary>
+        public static bool HasBaseCodeClass(CodeClass codeClass, string BaseClassName)
+        {
+            foreach (CodeElement baseElement in codeClass.Bases)
+            {
+                if (baseElement.Name == BaseClassName) return true;
+                if (baseElement is CodeClass && HasBaseCodeClass((CodeClass)baseElement, BaseClassName)) return true;
+            }
+            return false;
+        }
+
+        public static void WriteStreamToFile(Stream SourceStream, string DestinationFile)
+        {
+            MainService.WriteStreamToFile(SourceStream, DestinationFile);
+        }
+
+        /// <summary>The path of an installed item template; null, or an error, when it is not installed.</summary>
+        public static string GetItemTemplatePath(Project project, string TemplateName, bool bThrowExceptionIfNotExists)
+        {
+            try
+            {
+                return ((Solution2)project.DTE.Solution).GetProjectItemTemplate(TemplateName, "CSharp");
+            }
+            catch
+            {
+                if (bThrowExceptionIfNotExists) throw;
+                return null;
+            }
         }
 
         #endregion

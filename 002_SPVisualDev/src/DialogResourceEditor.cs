@@ -277,7 +277,7 @@ namespace SPVisualDev
 					// While this flag is set, dirty files are saved with no prompt. It is set only
 					// when the box is ticked and the answer is Yes, and answering anything but Yes
 					// leaves the file unsaved.
-					if (!Connect.S_Resources_Ask_before_save)
+					if (!Connect.S_Resources_Dont_Ask_before_save)
 					{
 						using (DialogYesNoRepeatable dlg = new DialogYesNoRepeatable())
 						{
@@ -285,7 +285,7 @@ namespace SPVisualDev
 							dlg.DefaultButtonSelect = true;
 							dlg.CheckBoxText = "If answering yes, resources will be saved as needed without asking in the future.";
 							DialogResult dr2 = dlg.ShowDialog();
-							Connect.S_Resources_Ask_before_save = dlg.RepeatAction && (dr2 == DialogResult.Yes);
+							Connect.S_Resources_Dont_Ask_before_save = dlg.RepeatAction && (dr2 == DialogResult.Yes);
 							if (dr2 != DialogResult.Yes) return;
 						}
 					}

@@ -1851,7 +1851,7 @@ namespace SPVisualDev
             {
                 bool saveChanges = true;
                 // When this flag is set, changes are saved without asking.
-                if (!Connect.S_Resources_Ask_before_save)
+                if (!Connect.S_Resources_Dont_Ask_before_save)
                 {
                     using (DialogYesNoRepeatable dialog = new DialogYesNoRepeatable())
                     {
@@ -1865,7 +1865,7 @@ namespace SPVisualDev
 
                         // The flag is set only when "repeat" is ticked and the answer is Yes. A No
                         // with "repeat" ticked keeps asking.
-                        Connect.S_Resources_Ask_before_save = (dialog.RepeatAction && result == System.Windows.Forms.DialogResult.Yes);
+                        Connect.S_Resources_Dont_Ask_before_save = (dialog.RepeatAction && result == System.Windows.Forms.DialogResult.Yes);
                         saveChanges = !(result == System.Windows.Forms.DialogResult.No);
                     }
                 }

@@ -8,7 +8,6 @@ using System.IO;
 using System.Collections;
 using EnvDTE;
 using EnvDTE80;
-using SPVisualDev.Services.Common;
 
 namespace SPVisualDev.VSAddin
 {

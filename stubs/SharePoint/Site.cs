@@ -287,6 +287,19 @@ namespace Microsoft.SharePoint
         public string Assembly { get { return E.A("Assembly"); } }
     }
 
+    public enum SPFieldType
+    {
+        Invalid, Integer, Text, Note, DateTime, Counter, Choice, Lookup, Boolean, Number, Currency, URL, Computed,
+        Threading, Guid, MultiChoice, GridChoice, Calculated, File, Attachments, User, Recurrence, CrossProjectLink,
+        ModStat, Error, ContentTypeId, PageSeparator, ThreadIndex, WorkflowStatus, AllDayEvent, WorkflowEventType
+    }
+
+    /// <summary>Base of item event receivers; the add-in only reads its name.</summary>
+    public class SPItemEventReceiver { }
+
+    /// <summary>Base of list event receivers; the add-in only reads its name.</summary>
+    public class SPListEventReceiver { }
+
     public class SPElementDefinitionCollection : List<SPElementDefinition> { }
 
     public class SPElementDefinition

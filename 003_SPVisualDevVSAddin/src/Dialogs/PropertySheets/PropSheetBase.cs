@@ -9,7 +9,6 @@ using EnvDTE80;
 using VSLangProj;
 using System.IO;
 using System.ComponentModel;
-using SPVisualDev.VSAddin.Helpers;
 using System.Drawing.Design;
 using System.Data;
 using System.ComponentModel.Design;

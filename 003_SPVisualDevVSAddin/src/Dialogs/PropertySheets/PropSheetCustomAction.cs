@@ -5,9 +5,6 @@ using System.Drawing.Design;
 
 using EnvDTE;
 
-using SPVisualDev.VSAddin.Schema;
-using SPVisualDev.VSAddin.Common;
-using SPVisualDev.VSAddin.Dialogs.Editors;
 
 namespace SPVisualDev.VSAddin.Dialogs.PropertySheets
 {

@@ -1,0 +1,6 @@
+namespace PlainProject
+{
+    public class Class1
+    {
+    }
+}
