@@ -37,7 +37,11 @@ namespace SPVisualDev.Tests
         public void Dispose() { m_timer.Dispose(); }
     }
 
-    /// <summary>The add-in's start and wizards (A1-A3), run through the Visual Studio stand-in's host on a copy of its sample solution.</summary>
+    /// <summary>
+    /// The add-in's start and wizards (A1-A3), run through the Visual Studio stand-in's host on a copy
+    /// of its sample solution; in the service's collection, so the registry it reads is the test's own.
+    /// </summary>
+    [Collection("service")]
     public class AddInTests : IDisposable
     {
         const string SettingPrefix = "SPVisualDev_";
