@@ -196,7 +196,6 @@ namespace VisualStudio
         internal string DiskPath { get { return m_project.DiskPath(RelativePath); } }
         internal bool IsFolder { get { return Directory.Exists(DiskPath); } }
         internal bool IsOpen { get; set; }
-        internal bool Expanded { get; private set; }
 
         VsProjectItem Folder
         {
@@ -223,7 +222,8 @@ namespace VisualStudio
         public VsDocument Document { get { return IsOpen ? new VsDocument(this) : null; } }
         public bool IsDirty { get { return false; } }
         public bool get_IsOpen(string ViewKind) { return IsOpen; }
-        public void ExpandView() { Expanded = true; }
+        /// <summary>Expanding a node only changes the view, which the stand-in does not have.</summary>
+        public void ExpandView() { }
         public void Save(string FileName) { }
 
         public VsProperties Properties
