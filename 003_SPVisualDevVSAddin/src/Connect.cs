@@ -62,24 +62,38 @@ namespace SPVisualDev
 
         public void QueryStatus(string commandName, vsCommandStatusTextWanted neededText, ref vsCommandStatus status, ref object commandText)
         {
-            if (neededText != vsCommandStatusTextWanted.vsCommandStatusTextWantedNone) return;
-            if (commandName == _addInInstance.ProgID + ".ArtifactConfig")
+            if (neededText != vsCommandStatusTextWanted.vsCommandStatusTextWantedNone || !commandName.StartsWith(_addInInstance.ProgID + ".")) return;
+            status = vsCommandStatus.vsCommandStatusSupported;
+            if (IsEnabled(commandName.Substring(_addInInstance.ProgID.Length + 1))) status |= vsCommandStatus.vsCommandStatusEnabled;
+        }
+
+        /// <summary>Whether the command applies to what is selected.</summary>
+        private bool IsEnabled(string command)
+        {
+            switch (command)
             {
-                status = vsCommandStatus.vsCommandStatusSupported;
-                if (GetSelectedSpecialProject() != null) status |= vsCommandStatus.vsCommandStatusEnabled;
+                case "ArtifactConfig":
+                    return GetSelectedSpecialProject() != null;
+                default:
+                    return false;
             }
         }
 
         public void Exec(string commandName, vsCommandExecOption executeOption, ref object varIn, ref object varOut, ref bool handled)
         {
             handled = false;
-            if (executeOption != vsCommandExecOption.vsCommandExecOptionDoDefault) return;
+            if (executeOption != vsCommandExecOption.vsCommandExecOptionDoDefault || !commandName.StartsWith(_addInInstance.ProgID + ".")) return;
+            handled = true;
             try
             {
-                if (commandName == _addInInstance.ProgID + ".ArtifactConfig")
+                switch (commandName.Substring(_addInInstance.ProgID.Length + 1))
                 {
-                    handled = true;
-                    ArtifactConfig(GetSelectedSpecialProject());
+                    case "ArtifactConfig":
+                        ArtifactConfig(GetSelectedSpecialProject());
+                        break;
+                    default:
+                        handled = false;
+                        break;
                 }
             }
             catch (Exception ex)
@@ -108,6 +122,23 @@ namespace SPVisualDev
             SelectedItems items = _applicationObject.SelectedItems;
             if (items.Count != 1 || items.Item(1).Project == null) return null;
             return Common.CheckIfSpecialProject(items.Item(1).Project) ? items.Item(1).Project : null;
+        }
+
+        /// <summary>The one selected node when it is an item of an SPVisualDev project, else null.</summary>
+        private ProjectItem GetSelectedSpecialItem()
+        {
+            SelectedItems items = _applicationObject.SelectedItems;
+            if (items.Count != 1 || items.Item(1).ProjectItem == null) return null;
+            return Common.CheckIfSpecialProject(items.Item(1).ProjectItem.ContainingProject) ? items.Item(1).ProjectItem : null;
+        }
+
+        /// <summary>The selected folder when it is a feature folder, 12\TEMPLATE\FEATURES\&lt;name&gt;, else null.</summary>
+        private ProjectItem GetSelectedFeatureFolder()
+        {
+            ProjectItem item = GetSelectedSpecialItem();
+            if (item == null || item.Kind != Constants.vsProjectItemKindPhysicalFolder) return null;
+            string[] path = Common.GetProjectItemPath(item, true).Trim('\\').Split('\\');
+            return path.Length == 4 && string.Join("\\", path, 0, 3).Equals(@"12\TEMPLATE\FEATURES", StringComparison.OrdinalIgnoreCase) ? item : null;
         }
 
         /// <summary>Adds the command, unless it exists, to the SPVisualDev popup of each command bar.</summary>
