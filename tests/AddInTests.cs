@@ -56,7 +56,7 @@ namespace SPVisualDev.Tests
             m_host = new VsHost(m_solution);
         }
 
-        static void CopyFolder(string from, string to)
+        internal static void CopyFolder(string from, string to)
         {
             Directory.CreateDirectory(to);
             foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using EnvDTE;
@@ -7,6 +8,7 @@ using Extensibility;
 using Microsoft.VisualStudio.CommandBars;
 using SPVisualDev.VSAddin;
 using SPVisualDev.VSAddin.Dialogs;
+using SPVisualDev.VSAddin.UserControls;
 
 namespace SPVisualDev
 {
@@ -46,6 +48,12 @@ namespace SPVisualDev
             m_debug_helper = new DebugHelper(_applicationObject);
 
             AddCommand("ArtifactConfig", "Artifact config", "Edit the SPVisualDev settings of the project.", "Project");
+            AddCommand("SharePointExplorer", "SharePoint explorer", "Browse the farm that the project deploys to.", "Project");
+            AddCommand("FeatureTargets", "Feature targets", "Choose the sites that features are activated on.", "Project", "Folder");
+            AddCommand("InstallFeature", "Install feature", "Install the feature in the farm.", "Folder");
+            AddCommand("ActivateFeature", "Activate feature", "Activate the feature on its targets.", "Folder");
+            AddCommand("DeactivateFeature", "Deactivate feature", "Deactivate the feature on its targets.", "Folder");
+            AddCommand("UninstallFeature", "Uninstall feature", "Uninstall the feature from the farm.", "Folder");
         }
 
         public void OnDisconnection(ext_DisconnectMode disconnectMode, ref Array custom)
@@ -73,7 +81,15 @@ namespace SPVisualDev
             switch (command)
             {
                 case "ArtifactConfig":
+                case "SharePointExplorer":
                     return GetSelectedSpecialProject() != null;
+                case "FeatureTargets":
+                    return GetSelectedSpecialProject() != null || GetSelectedFeatureFolder() != null;
+                case "InstallFeature":
+                case "ActivateFeature":
+                case "DeactivateFeature":
+                case "UninstallFeature":
+                    return GetSelectedFeatureFolder() != null;
                 default:
                     return false;
             }
@@ -90,6 +106,28 @@ namespace SPVisualDev
                 {
                     case "ArtifactConfig":
                         ArtifactConfig(GetSelectedSpecialProject());
+                        break;
+                    case "SharePointExplorer":
+                        ShowSharePointExplorer(GetSelectedSpecialProject());
+                        break;
+                    case "FeatureTargets":
+                        ProjectItem feature = GetSelectedFeatureFolder();
+                        using (DialogTargets dialog = feature == null
+                            ? new DialogTargets(SpecialSolution.GetSpecialProject(GetSelectedSpecialProject()), null)
+                            : new DialogTargets(SpecialSolution.GetSpecialProject(feature.ContainingProject), feature.Name))
+                            dialog.ShowDialog();
+                        break;
+                    case "InstallFeature":
+                        feature = GetSelectedFeatureFolder();
+                        SpecialSolution.GetSpecialProject(feature.ContainingProject).ServiceProxy.InstallFeature(feature.Name, false);
+                        break;
+                    case "UninstallFeature":
+                        feature = GetSelectedFeatureFolder();
+                        SpecialSolution.GetSpecialProject(feature.ContainingProject).ServiceProxy.UninstallFeature(feature.Name, false);
+                        break;
+                    case "ActivateFeature":
+                    case "DeactivateFeature":
+                        ActivateFeature(GetSelectedFeatureFolder(), commandName.EndsWith(".ActivateFeature"));
                         break;
                     default:
                         handled = false;
@@ -109,6 +147,55 @@ namespace SPVisualDev
         {
             using (DialogArtifactConfig dlg = new DialogArtifactConfig(project))
                 dlg.ShowDialog();
+        }
+
+        /// <summary>The farm of the project's deploy target in a tool window, with the selected node's properties.</summary>
+        private void ShowSharePointExplorer(Project project)
+        {
+            object control = null;
+            Window window = ((Windows2)_applicationObject.Windows).CreateToolWindow2(_addInInstance, typeof(UCSPExplorer).Assembly.Location,
+                typeof(UCSPExplorer).FullName, "SharePoint explorer - " + project.Name, "{5B0C3E2A-8D4F-4A61-9C7E-2F1B6D3A9E80}", ref control);
+            window.Visible = true;
+            UCSPExplorer explorer = (UCSPExplorer)control;
+            explorer.ShowProperties = true;
+            explorer.InitExplorer(_applicationObject, SpecialSolution.GetSpecialProject(project), SPExplorer.eLocation.Local);
+        }
+
+        /// <summary>
+        /// Activates or deactivates the feature on each ticked target stored for it, with the stored
+        /// Force. With no targets stored, the targets dialog asks for them first.
+        /// </summary>
+        private void ActivateFeature(ProjectItem feature, bool activate)
+        {
+            SpecialProject project = SpecialSolution.GetSpecialProject(feature.ContainingProject);
+            List<string[]> targets;
+            bool force;
+            using (DialogTargets stored = new DialogTargets(project, feature.Name))
+            {
+                stored.LoadConfig();
+                targets = stored.Targets;
+                force = stored.Force;
+            }
+            if (targets.Count == 0)
+            {
+                using (DialogTargets dialog = new DialogTargets(project, feature.Name))
+                {
+                    dialog.OKButtonText = activate ? "Activate" : "Deactivate";
+                    dialog.InfoMessage = "No targets are stored for feature " + feature.Name + ". Choose where it is to be " + (activate ? "activated." : "deactivated.");
+                    if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK) return;
+                    targets = dialog.Targets;
+                    force = dialog.Force;
+                }
+            }
+
+            foreach (string[] target in targets)
+            {
+                if (target[2] != "True") continue;
+                if (activate)
+                    project.ServiceProxy.ActivateFeature(feature.Name, target[1], force);
+                else
+                    project.ServiceProxy.DeactivateFeature(feature.Name, target[1], force);
+            }
         }
 
         public bool BuildProject(Project project, bool WaitForBuildToFinish, bool ReturnFalseOnFailure)

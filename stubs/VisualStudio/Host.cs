@@ -116,6 +116,8 @@ namespace VisualStudio
                 {
                     host.Exec(args[2], args[3]);
                     Console.WriteLine("Executed " + args[2]);
+                    foreach (VsWindow window in host.Dte.Windows)
+                        if (window.Visible) System.Windows.Forms.Application.Run(window.Form);
                 }
                 host.Close();
                 return 0;

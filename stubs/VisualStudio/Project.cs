@@ -283,28 +283,25 @@ namespace VisualStudio
 
         public VsProperty Item(object index)
         {
-            string name = (string)index;
-            object value = m_get(name);
-            return new VsProperty { Name = name, Value = value, Setter = m_set };
+            return new VsProperty { Name = (string)index, Getter = m_get, Setter = m_set };
         }
     }
 
     [Automation(typeof(EnvDTE.Property))]
     public class VsProperty
     {
-        object m_value;
+        internal Func<string, object> Getter;
         internal Action<string, object> Setter;
 
         public string Name { get; set; }
 
         public object Value
         {
-            get { return m_value; }
+            get { return Getter(Name); }
             set
             {
                 if (Setter == null) throw new InvalidOperationException("Property '" + Name + "' is read-only.");
                 Setter(Name, value);
-                m_value = value;
             }
         }
     }

@@ -22,6 +22,7 @@ namespace VisualStudio
             CommandBars = new VsCommandBars();
             SourceControl = new VsSourceControl();
             SelectedItems = new VsSelectedItems();
+            Windows = new VsWindows();
         }
 
         public VsSolution Solution { get; private set; }
@@ -30,6 +31,7 @@ namespace VisualStudio
         public VsCommandBars CommandBars { get; private set; }
         public VsSourceControl SourceControl { get; private set; }
         public VsSelectedItems SelectedItems { get; private set; }
+        public VsWindows Windows { get; private set; }
     }
 
     [Automation(typeof(EnvDTE.Solution), typeof(EnvDTE80.Solution2))]

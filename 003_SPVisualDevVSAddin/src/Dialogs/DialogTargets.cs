@@ -263,7 +263,7 @@ namespace SPVisualDev.VSAddin.Dialogs
             m_has_changes = false;
         }
 
-        void LoadConfig()
+        internal void LoadConfig()
         {
             lstTargets.Items.Clear();
             m_targets = new List<string[]>();
@@ -294,6 +294,8 @@ namespace SPVisualDev.VSAddin.Dialogs
             }
             catch
             {}
+
+            chkForce.Checked = m_project.GetUserSettingsValue("ForceFeatureAction") == true.ToString();
 
             string allFeatureSettings = m_project.GetUserSettingsValue("FeatureActivationTargetSettings");
             if (allFeatureSettings != null)
@@ -345,7 +347,7 @@ namespace SPVisualDev.VSAddin.Dialogs
                     }
                     else
                     {
-                        allFeatureSettings = m_project.GetUserSettingsValue("FeatureActivationSolutionTargetUrls");
+                        allFeatureSettings = m_project.SpecialSolution.GetUserSettingsValue("FeatureActivationSolutionTargetUrls");
                         if (!String.IsNullOrEmpty(allFeatureSettings))
                         {
                             scope = "Solution";
@@ -516,7 +518,7 @@ namespace SPVisualDev.VSAddin.Dialogs
         {
             string name;
             int pos = URL.LastIndexOf('/');
-            if (pos == 1)
+            if (pos == -1 || pos == URL.Length - 1)
             {
                 name = URL;
             }
