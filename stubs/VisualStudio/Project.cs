@@ -19,6 +19,7 @@ namespace VisualStudio
         readonly Dictionary<string, VsProjectItem> m_items = new Dictionary<string, VsProjectItem>(StringComparer.OrdinalIgnoreCase);
         readonly Dictionary<string, object> m_globals = new Dictionary<string, object>();
         readonly XDocument m_xml;
+        VsCodeModel m_codeModel;
 
         public VsProject(VsSolution solution, string fileName)
         {
@@ -40,6 +41,7 @@ namespace VisualStudio
         public VsGlobals Globals { get; private set; }
         public VsProjectItems ProjectItems { get { return new VsProjectItems(this, null); } }
         public VsLangProject Object { get { return new VsLangProject(this); } }
+        public VsCodeModel CodeModel { get { return m_codeModel ?? (m_codeModel = new VsCodeModel(this)); } }
 
         public VsProperties Properties
         {
@@ -185,6 +187,7 @@ namespace VisualStudio
     public class VsProjectItem
     {
         readonly VsProject m_project;
+        VsFileCodeModel m_codeModel;
 
         public VsProjectItem(VsProject project, string relativePath)
         {
@@ -220,6 +223,12 @@ namespace VisualStudio
         public VsProjectItems Collection { get { return new VsProjectItems(m_project, Folder); } }
         public VsProjectItems ProjectItems { get { return new VsProjectItems(m_project, this); } }
         public VsDocument Document { get { return IsOpen ? new VsDocument(this) : null; } }
+
+        /// <summary>The code model of a C# file, null for other items.</summary>
+        public VsFileCodeModel FileCodeModel
+        {
+            get { return Name.EndsWith(".cs", StringComparison.OrdinalIgnoreCase) ? m_codeModel ?? (m_codeModel = new VsFileCodeModel(this)) : null; }
+        }
         public bool IsDirty { get { return false; } }
         public bool get_IsOpen(string ViewKind) { return IsOpen; }
         /// <summary>Expanding a node only changes the view, which the stand-in does not have.</summary>
@@ -285,14 +294,14 @@ namespace VisualStudio
         {
             string name = (string)index;
             object value = m_get(name);
-            return new VsProperty { Name = name, Value = value, Setter = m_set };
+            return new VsProperty { Name = name, m_value = value, Setter = m_set };
         }
     }
 
     [Automation(typeof(EnvDTE.Property))]
     public class VsProperty
     {
-        object m_value;
+        internal object m_value;
         internal Action<string, object> Setter;
 
         public string Name { get; set; }
