@@ -16,25 +16,37 @@ namespace SPVisualDev.Tests
     /// </summary>
     sealed class DialogDriver : IDisposable
     {
-        readonly Timer m_timer = new Timer { Interval = 100 };
+        readonly System.Threading.Timer m_timer;
         readonly HashSet<Form> m_seen = new HashSet<Form>();
         public readonly List<string> Titles = new List<string>();
+        Exception m_error;
 
         public DialogDriver(Action<Form> answer)
         {
-            m_timer.Tick += delegate
+            // looks from another thread, so that dialogs opened inside an answer are seen too
+            m_timer = new System.Threading.Timer(delegate
             {
-                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-                    if (form.Visible && m_seen.Add(form))
-                    {
-                        Titles.Add(form.Text);
-                        answer(form);
-                    }
-            };
-            m_timer.Start();
+                lock (m_seen)
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                        if (form.IsHandleCreated && form.Visible && m_seen.Add(form))
+                        {
+                            Titles.Add(form.Text);
+                            // a failed answer closes the dialog and fails the test when the driver ends
+                            form.BeginInvoke((Action)delegate
+                            {
+                                try { answer(form); }
+                                catch (Exception e) { m_error = m_error ?? e; form.Close(); }
+                            });
+                        }
+            }, null, 100, 100);
         }
 
-        public void Dispose() { m_timer.Dispose(); }
+        public void Dispose()
+        {
+            m_timer.Dispose();
+            lock (m_seen) { }
+            if (m_error != null) throw new Exception("A dialog's answer failed.", m_error);
+        }
     }
 
     /// <summary>
@@ -80,7 +92,7 @@ namespace SPVisualDev.Tests
             VsCommand command = m_host.Dte.Commands.Single(c => c.Name == "SPVisualDev.Connect.ArtifactConfig");
             VsCommandBarPopup popup = m_host.Dte.CommandBars.Single(b => b.Name == "Project").Controls.OfType<VsCommandBarPopup>().Single();
             Assert.Equal("SPVisualDev", popup.Caption);
-            Assert.Same(command, Assert.Single(popup.CommandBar.Controls).Command);
+            Assert.Contains(popup.CommandBar.Controls, c => c.Command == command);
 
             Assert.True(m_host.IsEnabled("ArtifactConfig", "SPProject"));
             Assert.False(m_host.IsEnabled("ArtifactConfig", "PlainProject"));

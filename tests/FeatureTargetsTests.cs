@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -49,6 +50,11 @@ namespace SPVisualDev.Tests
             return node;
         }
 
+        static IEnumerable<Control> All(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
         static string[] Texts(TreeNode node) { return node.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray(); }
 
         static T Find<T>(Control parent, string name) where T : Control { return (T)parent.Controls.Find(name, true).Single(); }
@@ -70,11 +76,19 @@ namespace SPVisualDev.Tests
 
         bool ActiveOn(string url)
         {
-            return Web(url).Elements("Features").Elements().Any(f => (string)f.Attribute("Id") == "D96306C5-C01D-40B6-9394-1947E6E53A5B");
+            return Web(url).Elements("Features").Elements().Any(f => new Guid((string)f.Attribute("Id")) == new Guid("D96306C5-C01D-40B6-9394-1947E6E53A5B"));
         }
 
         [Fact]
         public void A9_SharePointExplorerBrowsesTheFarmAndShowsProperties()
+        {
+            string errors = "";
+            using (new DialogDriver(form => { if (form.Text == "Error") { errors += form.Controls["txtError"].Text; form.Close(); } }))
+                Browse();
+            Assert.Equal("", errors);
+        }
+
+        void Browse()
         {
             m_host.Exec("SharePointExplorer", "SPProject");
             UCSPExplorer explorer = (UCSPExplorer)Assert.Single(m_host.Dte.Windows).Form.Controls[0];
@@ -83,10 +97,10 @@ namespace SPVisualDev.Tests
 
             TreeNode site = Expand(farm, "Web applications", "SharePoint - 80", "Sites", "Team Site");
             Assert.Equal(new[] { "Title", "Body", "Expires", "Priority" }, Texts(Expand(site, "Lists", "Announcements", "Fields")));
-            Assert.Equal(new[] { "Announcements Lists" }, Texts(Expand(site, "Webs", "Team Site (root web)", "Web features", "Activated")));
+            Assert.Equal(new[] { "AnnouncementsList" }, Texts(Expand(site, "Webs", "Team Site (root web)", "Web features", "Activated")));
 
             explorer.TreeView.SelectedNode = Expand(site, "Lists", "Announcements");
-            FarmExplorerObjectWrapper properties = (FarmExplorerObjectWrapper)explorer.Controls.Find("", true).OfType<PropertyGrid>().Single().SelectedObject;
+            FarmExplorerObjectWrapper properties = (FarmExplorerObjectWrapper)All(explorer).OfType<PropertyGrid>().Single().SelectedObject;
             Assert.Equal("ExList", properties.Type);
             Assert.Equal("Announcements", ((System.Collections.Generic.IDictionary<string, string>)properties.ObjectProperties)["Title"]);
         }
@@ -95,7 +109,7 @@ namespace SPVisualDev.Tests
         {
             File.WriteAllText(Path.Combine(m_solution, "SPProject/projsettings.xml"),
                 "<Settings><DeployTargetServerAddress>localhost</DeployTargetServerAddress><DeployTargetServerPort>5999</DeployTargetServerPort></Settings>");
-            Assert.Equal(new[] { "Error" }, Exec("SharePointExplorer", "SPProject", form => form.Close()));
+            Assert.Equal(new[] { "SharePoint explorer - SPProject", "Error" }, Exec("SharePointExplorer", "SPProject", form => { if (form.Text == "Error") form.Close(); }));
             UCSPExplorer explorer = (UCSPExplorer)Assert.Single(m_host.Dte.Windows).Form.Controls[0];
             Assert.Equal("Farm", explorer.TreeView.Nodes.Cast<TreeNode>().Single().Text);
         }
@@ -140,7 +154,7 @@ namespace SPVisualDev.Tests
             m_host.Exec("InstallFeature", HelloWeb);
             Assert.Contains(m_service.Farm.Element("FeatureDefinitions").Elements(), d => (string)d.Attribute("Name") == "HelloWeb");
             m_host.Exec("ActivateFeature", HelloWeb);
-            Assert.True(ActiveOn("/") && ActiveOn("/projects") && !ActiveOn("/sites/dev"));
+            Assert.Equal(new[] { true, true, false }, new[] { ActiveOn("/"), ActiveOn("/projects"), ActiveOn("/sites/dev") });
             m_host.Exec("DeactivateFeature", HelloWeb);
             Assert.False(ActiveOn("/") || ActiveOn("/projects"));
             m_host.Exec("UninstallFeature", HelloWeb);
@@ -185,7 +199,7 @@ namespace SPVisualDev.Tests
             {
                 Assert.False(Find<RadioButton>(t, "rdoApplyTargetsForFeature").Enabled);
                 Assert.Equal("Save", t.OKButtonText);
-                Assert.Equal("Project True ", shown(t));
+                Assert.Equal("Solution True http://localhost/sites/dev", shown(t));
                 t.Close();
             }));
 

@@ -23,6 +23,8 @@ namespace SPVisualDev.Tests
 
         public ServiceFixture()
         {
+            // the add-in calls the service from test threads that the pool also runs xunit on
+            System.Threading.ThreadPool.SetMinThreads(16, 16);
             Hive = Path.Combine(Root, "12");
             FarmFile = Path.Combine(Root, "farm.xml");
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));

@@ -115,7 +115,10 @@ namespace SPVisualDev
                         using (DialogTargets dialog = feature == null
                             ? new DialogTargets(SpecialSolution.GetSpecialProject(GetSelectedSpecialProject()), null)
                             : new DialogTargets(SpecialSolution.GetSpecialProject(feature.ContainingProject), feature.Name))
+                        {
+                            dialog.InfoMessage = "Choose the sites that " + (feature == null ? "the project's features are" : "feature " + feature.Name + " is") + " activated on.";
                             dialog.ShowDialog();
+                        }
                         break;
                     case "InstallFeature":
                         feature = GetSelectedFeatureFolder();

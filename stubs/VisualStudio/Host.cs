@@ -14,6 +14,11 @@ namespace VisualStudio
 
         public VsHost(string solutionFolder)
         {
+            // No WinForms synchronization context on this thread: under Mono, the service's WCF
+            // client waits there for a reply that such a context would have to deliver.
+            System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
+            if (System.Threading.SynchronizationContext.Current is System.Windows.Forms.WindowsFormsSynchronizationContext)
+                System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             Dte = new VsDte(solutionFolder);
             AddIn = new VsAddIn { ProgID = AddInProgID, Object = Activator.CreateInstance(Type.GetType("SPVisualDev.Connect, SPVisualDev", true)), Connected = true };
             Dte.AddIns.Add(AddIn);
