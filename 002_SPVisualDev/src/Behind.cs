@@ -25,6 +25,7 @@ namespace SPVisualDev
         public ProjectItem ProjectItem;
         public bool IsFeatureLocal;
         public string ResourceKey;
+        public string ResourceFile;
     }
 
     /// <summary>

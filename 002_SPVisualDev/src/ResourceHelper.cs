@@ -46,6 +46,14 @@ namespace SPVisualDev
 
         internal static ResourceKeyInfo ResolveRawStringDefinition(string RawString, string DefaultResourceFile, ProjectItem ParentFeatureFolder)
         {
+            return ResolveRawStringDefinition(RawString, DefaultResourceFile, ParentFeatureFolder, null);
+        }
+
+        /// <summary>
+        /// With a culture, resolves that culture's file ("Resources.de-DE.resx", "core.de-DE.resx").
+        /// </summary>
+        internal static ResourceKeyInfo ResolveRawStringDefinition(string RawString, string DefaultResourceFile, ProjectItem ParentFeatureFolder, string Culture)
+        {
             ResourceKeyInfo result = new ResourceKeyInfo();
 
             if (RawString == null)
@@ -86,6 +94,8 @@ namespace SPVisualDev
             // "_Res" in any case refers to the feature's own Resources folder, whose file is
             // always "Resources.resx" whatever the name.
             bool bFeatureLocal = (String.Compare(aspx, "_Res", true) == 0);
+            result.ResourceFile = bFeatureLocal ? "Resources" : aspx;
+            string fileName = result.ResourceFile + (String.IsNullOrEmpty(Culture) ? "" : "." + Culture) + ".resx";
 
             ProjectItem resFolder = null;
 
@@ -119,11 +129,11 @@ namespace SPVisualDev
                 {
                     if (bFeatureLocal)
                     {
-                        result.ProjectItem = resFolder.ProjectItems.Item("Resources.resx");
+                        result.ProjectItem = resFolder.ProjectItems.Item(fileName);
                     }
                     else
                     {
-                        result.ProjectItem = resFolder.ProjectItems.Item(aspx + ".resx");
+                        result.ProjectItem = resFolder.ProjectItems.Item(fileName);
                     }
                 }
                 catch { }
@@ -131,7 +141,7 @@ namespace SPVisualDev
                 //if the resource is not in the project, fall back to the SharePoint install folder
                 if (result.ProjectItem == null)
                 {
-                    string path = Common.GetSharePointInstallPath() + "\\Resources\\" + aspx + ".resx";
+                    string path = Common.GetSharePointInstallPath() + "\\Resources\\" + fileName;
                     if (File.Exists(path)) result.Path = path;
                 }
 

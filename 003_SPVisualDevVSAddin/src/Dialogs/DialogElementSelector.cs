@@ -1,0 +1,31 @@
+namespace SPVisualDev.VSAddin.Dialogs
+{
+    /// <summary>
+    /// The "Add new element" selector as the feature editor uses it: SelectedItem is the kind of
+    /// element of the chosen node's category (ListTemplate, ContentType, Module, ListInstance,
+    /// CustomAction, WebPart, MasterPage or Field), null when no element node is chosen.
+    /// </summary>
+    public class DialogElementSelector : DialogElementSelector2
+    {
+        public string SelectedItem
+        {
+            get
+            {
+                string[] element = SelectedElement;
+                if (element == null) return null;
+                switch (element[0])
+                {
+                    case "List templates": return "ListTemplate";
+                    case "List instances": return "ListInstance";
+                    case "Content types": return "ContentType";
+                    case "Fields": return "Field";
+                    case "Modules": return "Module";
+                    case "Pages": return "MasterPage";
+                    case "Web parts": return "WebPart";
+                    case "Custom actions": return "CustomAction";
+                    default: return null;
+                }
+            }
+        }
+    }
+}
