@@ -168,6 +168,12 @@ namespace VisualStudio
             return ItemNamed(Name);
         }
 
+        /// <summary>Adds a file already in this folder.</summary>
+        public VsProjectItem AddFromFile(string FileName)
+        {
+            return ItemNamed(Path.GetFileName(FileName));
+        }
+
         public VsProjectItem AddFromFileCopy(string FilePath)
         {
             string name = Path.GetFileName(FilePath);
