@@ -140,7 +140,7 @@ namespace SPVisualDev.Tests
             VsProjectItem webPart = m_host.NewItem("SPVisualDev Web Part definition (webpart).zip", @"SPProject\12\TEMPLATE\FEATURES\News", "NewsPart");
             Assert.Equal("NewsPart.webpart", webPart.Name);
             string definition = File.ReadAllText(Path.Combine(m_solution, "SPProject/12/TEMPLATE/FEATURES/News/NewsPart.webpart"));
-            Assert.Contains("$namespace$.$typename$, $assembly$", definition);
+            Assert.Contains("<type name=\"$typename$\" />", definition);
             Assert.Contains(">NewsPart<", definition);
         }
     }

@@ -1,0 +1,16 @@
+using System;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+
+namespace $rootnamespace$
+{
+    public class $safeitemrootname$ : WebPart
+    {
+        protected override void CreateChildControls()
+        {
+            base.CreateChildControls();
+            this.Controls.Add(new LiteralControl(this.Title));
+        }
+    }
+}
