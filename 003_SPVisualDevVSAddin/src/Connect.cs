@@ -46,6 +46,8 @@ namespace SPVisualDev
             m_debug_helper = new DebugHelper(_applicationObject);
 
             AddCommand("ArtifactConfig", "Artifact config", "Edit the SPVisualDev settings of the project.", "Project");
+            AddCommand("FeatureEditor", "Feature editor", "Edit the feature: its properties, elements and activation dependencies.", "Folder");
+            AddCommand("RefreshFeatureFile", "Refresh Feature.xml", "Rewrite Feature.xml and the element manifests of the feature.", "Folder");
         }
 
         public void OnDisconnection(ext_DisconnectMode disconnectMode, ref Array custom)
@@ -74,6 +76,9 @@ namespace SPVisualDev
             {
                 case "ArtifactConfig":
                     return GetSelectedSpecialProject() != null;
+                case "FeatureEditor":
+                case "RefreshFeatureFile":
+                    return GetSelectedFeatureFolder() != null;
                 default:
                     return false;
             }
@@ -90,6 +95,14 @@ namespace SPVisualDev
                 {
                     case "ArtifactConfig":
                         ArtifactConfig(GetSelectedSpecialProject());
+                        break;
+                    case "FeatureEditor":
+                        using (DialogFeatureEditor dlg = new DialogFeatureEditor(GetSelectedFeatureFolder(), this))
+                            dlg.ShowDialog();
+                        break;
+                    case "RefreshFeatureFile":
+                        if (!Common.RefreshFeatureFile(GetSelectedFeatureFolder()))
+                            throw new Exception("Feature.xml of '" + GetSelectedFeatureFolder().Name + "' could not be refreshed.");
                         break;
                     default:
                         handled = false;

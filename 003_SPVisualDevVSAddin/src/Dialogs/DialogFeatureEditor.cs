@@ -1301,7 +1301,7 @@ namespace SPVisualDev.VSAddin.Dialogs
                 bool t_type_occupied = false;
                 int t_object_list_type;
 
-                foreach (PropertySheets.IPropertySheet t_object_listtempl in lstPageElements_ContainingElements.Items)
+                foreach (IPropertySheet t_object_listtempl in lstPageElements_ContainingElements.Items)
                 {
                     if (t_object_listtempl.ElementInfo.ElementName == "ListTemplate")
                     {
@@ -1339,7 +1339,7 @@ namespace SPVisualDev.VSAddin.Dialogs
 
             int t_object_list_type;
 
-            foreach (PropertySheets.IPropertySheet t_object_listtempl in lstPageElements_ContainingElements.Items)
+            foreach (IPropertySheet t_object_listtempl in lstPageElements_ContainingElements.Items)
             {
                 if (t_object_listtempl.ElementInfo.ElementName == "ListTemplate")
                 {
@@ -1363,7 +1363,7 @@ namespace SPVisualDev.VSAddin.Dialogs
             int t_type_count = 0;
             string t_contenttype_id;
 
-            foreach (PropertySheets.IPropertySheet t_object_contenttype in lstPageElements_ContainingElements.Items)
+            foreach (IPropertySheet t_object_contenttype in lstPageElements_ContainingElements.Items)
             {
                 if (t_object_contenttype.ElementInfo.ElementName == "ContentType")
                 {

@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using VisualStudio;
+using Xunit;
+
+namespace SPVisualDev.Tests
+{
+    /// <summary>
+    /// The feature editor and the resource editor (A4, A6) through the Visual Studio stand-in, on a new
+    /// feature of a copy of the sample solution; in the service's collection for its farm and 12 hive.
+    /// </summary>
+    [Collection("service")]
+    public class FeatureEditorTests : IDisposable
+    {
+        static readonly XNamespace Sp = "http://schemas.microsoft.com/sharepoint/";
+        readonly string m_solution = Path.Combine(Path.GetTempPath(), "spvd-fe-" + Guid.NewGuid().ToString("N"));
+        readonly string m_feature;
+        readonly VsHost m_host;
+        readonly Queue<Action<Form>> m_answers = new Queue<Action<Form>>();
+        readonly List<string> m_titles = new List<string>();
+
+        public FeatureEditorTests()
+        {
+            string top = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(top, "SPVisualDev.slnx"))) top = Path.GetDirectoryName(top.TrimEnd('/'));
+            CopyFolder(Path.Combine(top, "stubs/VisualStudio/sample"), m_solution);
+            m_host = new VsHost(m_solution);
+            m_host.NewItem("SPVisualDev Feature.zip", @"SPProject\12\TEMPLATE\FEATURES", "News");
+            m_feature = Path.Combine(m_solution, "SPProject/12/TEMPLATE/FEATURES/News");
+        }
+
+        static void CopyFolder(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (string dir in Directory.GetDirectories(from)) CopyFolder(dir, Path.Combine(to, Path.GetFileName(dir)));
+        }
+
+        public void Dispose()
+        {
+            m_host.Close();
+            Directory.Delete(m_solution, true);
+        }
+
+        /// <summary>Runs the command; each form it shows gets the next answer, after the form is up.</summary>
+        void Exec(string command, params Action<Form>[] answers)
+        {
+            foreach (Action<Form> answer in answers) m_answers.Enqueue(answer);
+            using (new DialogDriver(form =>
+            {
+                m_titles.Add(form.Text);
+                Action<Form> answer = m_answers.Count > 0 ? m_answers.Dequeue() : f => f.DialogResult = DialogResult.Cancel;
+                form.BeginInvoke((MethodInvoker)delegate { answer(form); });
+            }))
+                m_host.Exec(command, @"SPProject\12\TEMPLATE\FEATURES\News");
+            Assert.Empty(m_answers);
+        }
+
+        static T Control<T>(Form form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+
+        static void Click(Form form, string name)
+        {
+            Control<Button>(form, name).PerformClick();
+        }
+
+        static object Get(object o, string name)
+        {
+            PropertyInfo p = o.GetType().GetProperty(name);
+            return p != null ? p.GetValue(o, null) : o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        static void Set(object o, string name, object value)
+        {
+            PropertyInfo p = o.GetType().GetProperty(name);
+            if (value is string && p.PropertyType.Name == "ResourceStringContainer") Get(o, name).GetType().GetProperty("RawString").SetValue(Get(o, name), value, null);
+            else p.SetValue(o, value is string && p.PropertyType != typeof(string) ? TypeDescriptorConvert(p.PropertyType, (string)value) : value, null);
+        }
+
+        static object TypeDescriptorConvert(Type type, string value)
+        {
+            return System.ComponentModel.TypeDescriptor.GetConverter(type).ConvertFromString(value);
+        }
+
+        static Action<Form> Answer(DialogResult result)
+        {
+            return f => f.DialogResult = result;
+        }
+
+        /// <summary>Picks the node "category\item" in the element selector.</summary>
+        static Action<Form> Pick(string path)
+        {
+            return f =>
+            {
+                TreeView tree = Control<TreeView>(f, "treeView");
+                string[] parts = path.Split('\\');
+                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == parts[0]).Nodes.Cast<TreeNode>().Single(n => n.Text == parts[1]);
+                f.DialogResult = DialogResult.OK;
+            };
+        }
+
+        /// <summary>Adds an element through the selector and sets the new sheet's properties.</summary>
+        static void AddElement(Form editor, Queue<Action<Form>> answers, string path, params string[] properties)
+        {
+            answers.Enqueue(Pick(path));
+            Click(editor, "btnPageElements_AddFeatureElement");
+            object sheet = Control<PropertyGrid>(editor, "grdPageElements_Properties").SelectedObject;
+            for (int i = 0; i < properties.Length; i += 2) Set(sheet, properties[i], properties[i + 1]);
+        }
+
+        static ListBox Elements(Form editor)
+        {
+            return Control<ListBox>(editor, "lstPageElements_ContainingElements");
+        }
+
+        XElement Xml(string file)
+        {
+            return XElement.Load(Path.Combine(m_feature, file));
+        }
+
+        [Fact]
+        public void A4_FeatureEditorWritesFeatureManifestsAndFilesAndReadsThemBack()
+        {
+            Exec("FeatureEditor", editor =>
+            {
+                object info = Get(editor, "m_main_info");
+                Set(info, "Title", "$Resources:News_Title;");
+                Set(info, "Scope", "Site");
+                m_answers.Enqueue(Answer(DialogResult.Yes));
+                Click(editor, "btnPageGeneral_GenerateID");
+                AddElement(editor, m_answers, @"Content types\Custom", "ID", "0x0100A1B2C3D4E5F60718293A4B5C6D7E8F90", "Name", "NewsItem", "Group", "News");
+                AddElement(editor, m_answers, @"Fields\Custom field", "Name", "NewsBody", "DisplayName", "Body");
+                AddElement(editor, m_answers, @"List templates\Custom type", "Name", "NewsList", "OriginalType", "GenericList");
+                AddElement(editor, m_answers, @"Modules\Custom module");
+                AddElement(editor, m_answers, @"Web parts\Custom web part", "Name", "NewsPart", "Path", "NewsPart");
+                AddElement(editor, m_answers, @"Custom actions\Custom action", "Id", "News.Action", "Title", "Go");
+                m_answers.Enqueue(Answer(DialogResult.Yes));
+                Elements(editor).SelectedItem = Elements(editor).Items.Cast<object>().Single(o => o.ToString() == "<CustomAction> Go");
+                Click(editor, "btnPageElements_RemoveFeatureElement");
+                Control<ComboBox>(editor, "cboPageActivationDep_FeatureToAdd").Text = "HelloFeature:7C9E0D1A-2B3C-4D5E-8F60-718293A4B5C6";
+                Click(editor, "btnPageActivationDep_add");
+                Click(editor, "btnOK");
+            });
+
+            XElement feature = Xml("Feature.xml");
+            Assert.Equal("Site", (string)feature.Attribute("Scope"));
+            Assert.Equal("$Resources:News_Title;", (string)feature.Attribute("Title"));
+            Assert.NotEqual(Guid.Empty, Guid.Parse((string)feature.Attribute("Id")));
+            Assert.Equal("7C9E0D1A-2B3C-4D5E-8F60-718293A4B5C6", (string)feature.Descendants(Sp + "ActivationDependency").Single().Attribute("FeatureId"));
+            Assert.Equal(new[] { "ContentType", "Field", "ListTemplate", "Module", "Module" },
+                Xml("Elements.xml").Elements().Select(e => e.Name.LocalName).OrderBy(n => n));
+            Assert.Equal("NewsItem", (string)Xml("Elements.xml").Element(Sp + "ContentType").Attribute("Name"));
+            Assert.True(File.Exists(Path.Combine(m_feature, "NewsList/schema.xml")));
+            Assert.Contains(@"NewsList\schema.xml", feature.Descendants(Sp + "ElementFile").Select(e => (string)e.Attribute("Location")));
+            Assert.True(Directory.Exists(Path.Combine(m_feature, "Module")));
+            Assert.Contains("namespace SPProject.UI.WebParts.News", File.ReadAllText(Path.Combine(m_feature, "NewsPart/NewsPart.cs")));
+            Assert.Contains("<type name=\"SPProject.UI.WebParts.News.NewsPart, SPProject\" />", File.ReadAllText(Path.Combine(m_feature, "NewsPart/NewsPart.webpart")));
+
+            string[] shown = null;
+            Exec("FeatureEditor", editor =>
+            {
+                shown = Elements(editor).Items.Cast<object>().Select(o => o.ToString()).ToArray();
+                m_answers.Enqueue(Answer(DialogResult.OK));
+                editor.Close();
+            });
+            Assert.Equal(new[] { "<ContentType> NewsItem", "<Field> NewsBody", "<ListTemplate> NewsList", "<Module> Module", "<Module> NewsPart" }, shown);
+        }
+    }
+}
