@@ -14,12 +14,21 @@ namespace VisualStudio
 
         public VsHost(string solutionFolder)
         {
+            // As Visual Studio does, an exception that an add-in's window event lets through is
+            // reported and the window goes on.
+            System.Windows.Forms.Application.ThreadException -= ReportThreadException;
+            System.Windows.Forms.Application.ThreadException += ReportThreadException;
             Dte = new VsDte(solutionFolder);
             AddIn = new VsAddIn { ProgID = AddInProgID, Object = Activator.CreateInstance(Type.GetType("SPVisualDev.Connect, SPVisualDev", true)), Connected = true };
             Dte.AddIns.Add(AddIn);
             Array custom = new object[0];
             Extensibility.OnConnection(Dispatch.Of(Dte), ext_ConnectMode.ext_cm_Startup, Dispatch.Of(AddIn), ref custom);
             Extensibility.OnStartupComplete(ref custom);
+        }
+
+        static void ReportThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
+        {
+            Console.Error.WriteLine(e.Exception);
         }
 
         public VsDte Dte { get; private set; }

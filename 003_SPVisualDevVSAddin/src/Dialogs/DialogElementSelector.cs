@@ -7,12 +7,21 @@ namespace SPVisualDev.VSAddin.Dialogs
     /// </summary>
     public class DialogElementSelector : DialogElementSelector2
     {
+        private string m_selected_item;
+
+        /// <summary>The choice is kept on closing: Mono's tree view forgets its selection then.</summary>
+        protected override void OnFormClosing(System.Windows.Forms.FormClosingEventArgs e)
+        {
+            m_selected_item = SelectedItem;
+            base.OnFormClosing(e);
+        }
+
         public string SelectedItem
         {
             get
             {
                 string[] element = SelectedElement;
-                if (element == null) return null;
+                if (element == null) return m_selected_item;
                 switch (element[0])
                 {
                     case "List templates": return "ListTemplate";
