@@ -66,9 +66,13 @@ namespace SPVisualDev.Tests
             return (T)form.Controls.Find(name, true).Single();
         }
 
+        /// <summary>Clicks the button, showing its tab first: a hidden button takes no click.</summary>
         static void Click(Form form, string name)
         {
-            Control<Button>(form, name).PerformClick();
+            Button button = Control<Button>(form, name);
+            for (Control c = button; c != null; c = c.Parent)
+                if (c is TabPage) ((TabControl)c.Parent).SelectedTab = (TabPage)c;
+            button.PerformClick();
         }
 
         static object Get(object o, string name)
@@ -171,6 +175,158 @@ namespace SPVisualDev.Tests
                 editor.Close();
             });
             Assert.Equal(new[] { "<ContentType> NewsItem", "<Field> NewsBody", "<ListTemplate> NewsList", "<Module> Module", "<Module> NewsPart" }, shown);
+        }
+            /// <summary>Adds or sets an entry in the resource editor's open file, as typing in its grid does.</summary>
+        static void SetEntry(Form editor, string name, string value)
+        {
+            System.Data.DataTable data = ((System.Xml.XmlDataDocument)Get(editor, "m_res_file_xml_doc")).DataSet.Tables["data"];
+            System.Data.DataRow row = data.Rows.Find(name);
+            if (row == null) { row = data.NewRow(); row["name"] = name; data.Rows.Add(row); }
+            row["value"] = value;
+        }
+
+        static void SelectCulture(Form editor, string culture)
+        {
+            ListView cultures = Control<ListView>(editor, "lvwAvailableCultures");
+            cultures.Items.Cast<ListViewItem>().Single(i => i.Text == culture).Selected = true;
+        }
+
+        static Action<Form> NewCulture(string culture)
+        {
+            return f =>
+            {
+                ComboBox box = f.Controls.OfType<ComboBox>().Single();
+                box.SelectedItem = box.Items.Cast<string>().First(c => c.StartsWith(culture + " "));
+                f.DialogResult = DialogResult.OK;
+            };
+        }
+
+        [Fact]
+        public void A6_ResourceEditorKeepsCulturesAndEntriesAndSelectModeGivesResourceString()
+        {
+            Exec("FeatureEditor", editor =>
+            {
+                m_answers.Enqueue(resources =>
+                {
+                    m_answers.Enqueue(f => { f.Controls.OfType<ComboBox>().Single().Text = @"<Feature folder>\Resources"; Click(f, "btnOK"); });
+                    Click(resources, "btnNewResourceFile");
+                    SetEntry(resources, "News_Title", "News");
+                    m_answers.Enqueue(Answer(DialogResult.Yes));
+                    m_answers.Enqueue(NewCulture("de-DE"));
+                    Click(resources, "btnAddNewCulture");
+                    SetEntry(resources, "News_Title", "Nachrichten");
+                    m_answers.Enqueue(Answer(DialogResult.Yes));
+                    m_answers.Enqueue(NewCulture("fr-FR"));
+                    Click(resources, "btnAddNewCulture");
+                    m_answers.Enqueue(Answer(DialogResult.OK));
+                    Click(resources, "btnDeleteCulture");
+                    Click(resources, "btnOK");
+                });
+                Click(editor, "btnResourceEditor");
+
+                PropertyGrid grid = Control<PropertyGrid>(editor, "grdPageGeneral_MainInfo");
+                grid.SelectedGridItem = grid.SelectedGridItem.Parent.GridItems.Cast<GridItem>().Single(i => i.Label == "Title");
+                m_answers.Enqueue(resources =>
+                {
+                    m_answers.Enqueue(f => { f.Controls.OfType<ComboBox>().Single().SelectedIndex = 0; Click(f, "btnOK"); });
+                    Click(resources, "btnChangeResourceFile");
+                    Control<DataGridView>(resources, "dgvGridView").Rows[0].Selected = true;
+                    Click(resources, "btnOK");
+                });
+                Click(editor, "btnPageGeneral_PickResource");
+                Click(editor, "btnOK");
+            });
+
+            string folder = Path.Combine(m_feature, "Resources");
+            Assert.Equal(new[] { "Resources.de-DE.resx", "Resources.resx" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f));
+            Assert.Equal("News", Value(Path.Combine(folder, "Resources.resx"), "News_Title"));
+            Assert.Equal("Nachrichten", Value(Path.Combine(folder, "Resources.de-DE.resx"), "News_Title"));
+            Assert.Equal("$Resources:_Res,News_Title;", (string)Xml("Feature.xml").Attribute("Title"));
+        }
+
+        static string Value(string resx, string name)
+        {
+            return XElement.Load(resx).Elements("data").Single(d => (string)d.Attribute("name") == name).Element("value").Value;
+        }
+            EnvDTE.ProjectItem FeatureFolder()
+        {
+            return Dispatch.Of<EnvDTE.ProjectItem>((VsProjectItem)m_host.Find(@"SPProject\12\TEMPLATE\FEATURES\News"));
+        }
+
+        [Fact]
+        public void FeatureManagerWritesEveryElementKindAndReadsItBack()
+        {
+            Guid dependency = Guid.NewGuid();
+            SPVisualDev.VSAddin.Dialogs.FeatureManager manager = new SPVisualDev.VSAddin.Dialogs.FeatureManager(FeatureFolder());
+            manager.ReadContent();
+            int first = manager.AddElement(null, "<ListTemplate Name=\"L\" Type=\"10001\"/>").ID;
+            foreach (string element in new[] { "<ContentType ID=\"0x0100AB\" Name=\"C\"><FieldRefs/></ContentType>", "<Module Name=\"M\"/>",
+                "<ListInstance Title=\"I\"/>", "<CustomAction Id=\"A\"/>" })
+                manager.AddElement(null, element);
+            manager.AddElement("Fields.xml", "<Field ID=\"{5A5E2E1E-0C7B-4C11-9D0E-2B7F3A1C9D10}\" Name=\"F\"/>");
+            manager.ActivationDependencies.Add(dependency);
+            manager.FeatureScope = "Site";
+            manager.FeatureHidden = true;
+            manager.WriteContent(true);
+
+            SPVisualDev.VSAddin.Dialogs.FeatureManager again = new SPVisualDev.VSAddin.Dialogs.FeatureManager(FeatureFolder());
+            again.ReadContent();
+            Assert.Equal(new[] { "ListTemplate@Elements.xml", "ContentType@Elements.xml", "Module@Elements.xml", "ListInstance@Elements.xml",
+                "CustomAction@Elements.xml", "Field@Fields.xml" }, again.GetAllElements().Select(e => e.ElementName + "@" + e.ElementFileName));
+            Assert.NotNull(Xml("Elements.xml").Element(Sp + "ContentType").Element(Sp + "FieldRefs"));
+            Assert.Equal(dependency, again.ActivationDependencies.Single());
+            Assert.Equal("Site", again.FeatureScope);
+            Assert.True(again.FeatureHidden);
+
+            again.RemoveElement(again.GetAllElements().First().ID, true);
+            Assert.Null(Xml("Elements.xml").Element(Sp + "ListTemplate"));
+            Assert.NotNull(Xml("Elements.xml").Element(Sp + "Module"));
+        }
+
+        [Fact]
+        public void ResourceStringResolvesPerCultureFileAndCultureOnlyFiles()
+        {
+            Directory.CreateDirectory(Path.Combine(m_feature, "Resources"));
+            Directory.CreateDirectory(Path.Combine(m_solution, "SPProject/12/Resources"));
+            WriteResx(Path.Combine(m_feature, "Resources/Resources.resx"), "Title", "News");
+            WriteResx(Path.Combine(m_feature, "Resources/Resources.de-DE.resx"), "Title", "Nachrichten");
+            WriteResx(Path.Combine(m_solution, "SPProject/12/Resources/Shared.de-DE.resx"), "Title", "Gemeinsam");
+            Type container = typeof(SPVisualDev.Connect).Assembly.GetType("SPVisualDev.VSAddin.ResourceStringContainer");
+            Func<string, string, string, string> value = (raw, defaultFile, culture) =>
+                (string)container.GetMethod("GetValue").Invoke(Activator.CreateInstance(container, raw, defaultFile, FeatureFolder()), new object[] { culture });
+
+            Assert.Equal("News", value("$Resources:_Res,Title;", "", ""));
+            Assert.Equal("Nachrichten", value("$Resources:Title;", "_Res", "de-DE"));
+            Assert.Null(value("$Resources:Title;", "_Res", "fr-FR"));
+            Assert.Equal("Gemeinsam", value("$Resources:Shared,Title;", "", "de-DE"));
+            Assert.Equal("plain", value("plain", "_Res", "de-DE"));
+        }
+
+        static void WriteResx(string path, string name, string value)
+        {
+            using (System.Resources.ResXResourceWriter writer = new System.Resources.ResXResourceWriter(path))
+                writer.AddResource(name, value);
+        }
+
+        [Fact]
+        public void EditorRefusesTwoListTemplatesOfOneTypeAndWarnsOfContentTypeWithoutGroup()
+        {
+            string before = File.ReadAllText(Path.Combine(m_feature, "Elements.xml"));
+            Exec("FeatureEditor", editor =>
+            {
+                AddElement(editor, m_answers, @"List templates\Custom type", "Name", "One", "OriginalType", "GenericList");
+                AddElement(editor, m_answers, @"List templates\Custom type", "Name", "Two", "OriginalType", "GenericList", "Type", "10001");
+                m_answers.Enqueue(Answer(DialogResult.OK));
+                Click(editor, "btnOK");
+                Set(Elements(editor).Items.Cast<object>().Last(), "Type", "10002");
+                AddElement(editor, m_answers, @"Content types\Custom", "ID", "0x0100AB", "Name", "NoGroup");
+                m_answers.Enqueue(Answer(DialogResult.Cancel));
+                Click(editor, "btnOK");
+                m_answers.Enqueue(Answer(DialogResult.OK));
+                editor.Close();
+            });
+            Assert.Equal(2, m_titles.Count(t => t == "Validation error."));
+            Assert.Equal(before, File.ReadAllText(Path.Combine(m_feature, "Elements.xml")));
         }
     }
 }
