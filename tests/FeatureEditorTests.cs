@@ -51,13 +51,24 @@ namespace SPVisualDev.Tests
         void Exec(string command, params Action<Form>[] answers)
         {
             foreach (Action<Form> answer in answers) m_answers.Enqueue(answer);
+            Exception failure = null;
             using (new DialogDriver(form =>
             {
                 m_titles.Add(form.Text);
                 Action<Form> answer = m_answers.Count > 0 ? m_answers.Dequeue() : f => f.DialogResult = DialogResult.Cancel;
-                form.BeginInvoke((MethodInvoker)delegate { answer(form); });
+                form.BeginInvoke((MethodInvoker)delegate
+                {
+                    try { answer(form); }
+                    catch (Exception ex)
+                    {
+                        // a failed answer ends every dialog, so the failure shows instead of a hang
+                        failure = failure ?? ex;
+                        foreach (Form open in Application.OpenForms.Cast<Form>().Reverse().ToList()) open.Dispose();
+                    }
+                });
             }))
                 m_host.Exec(command, @"SPProject\12\TEMPLATE\FEATURES\News");
+            if (failure != null) throw new Exception("Answering a dialog failed.", failure);
             Assert.Empty(m_answers);
         }
 
@@ -141,7 +152,7 @@ namespace SPVisualDev.Tests
                 Click(editor, "btnPageGeneral_GenerateID");
                 AddElement(editor, m_answers, @"Content types\Custom", "ID", "0x0100A1B2C3D4E5F60718293A4B5C6D7E8F90", "Name", "NewsItem", "Group", "News");
                 AddElement(editor, m_answers, @"Fields\Custom field", "Name", "NewsBody", "DisplayName", "Body");
-                AddElement(editor, m_answers, @"List templates\Custom type", "Name", "NewsList", "OriginalType", "GenericList");
+                AddElement(editor, m_answers, @"List templates\Generic list", "Name", "NewsList", "OriginalType", "GenericList");
                 AddElement(editor, m_answers, @"Modules\Custom module");
                 AddElement(editor, m_answers, @"Web parts\Custom web part", "Name", "NewsPart", "Path", "NewsPart");
                 AddElement(editor, m_answers, @"Custom actions\Custom action", "Id", "News.Action", "Title", "Go");
@@ -314,8 +325,8 @@ namespace SPVisualDev.Tests
             string before = File.ReadAllText(Path.Combine(m_feature, "Elements.xml"));
             Exec("FeatureEditor", editor =>
             {
-                AddElement(editor, m_answers, @"List templates\Custom type", "Name", "One", "OriginalType", "GenericList");
-                AddElement(editor, m_answers, @"List templates\Custom type", "Name", "Two", "OriginalType", "GenericList", "Type", "10001");
+                AddElement(editor, m_answers, @"List templates\Generic list", "Name", "One", "OriginalType", "GenericList");
+                AddElement(editor, m_answers, @"List templates\Generic list", "Name", "Two", "OriginalType", "GenericList", "Type", "10001");
                 m_answers.Enqueue(Answer(DialogResult.OK));
                 Click(editor, "btnOK");
                 Set(Elements(editor).Items.Cast<object>().Last(), "Type", "10002");

@@ -5,7 +5,7 @@ using System.Web.UI.WebControls.WebParts;
 
 namespace $rootnamespace$
 {
-    public class $safeitemrootname$ : WebPart
+    public class $safeitemrootname$ : System.Web.UI.WebControls.WebParts.WebPart
     {
         protected override void CreateChildControls()
         {
