@@ -183,7 +183,7 @@ namespace SPVisualDev.Tests
             {
                 shown = Elements(editor).Items.Cast<object>().Select(o => o.ToString()).ToArray();
                 m_answers.Enqueue(Answer(DialogResult.OK));
-                editor.Close();
+                Click(editor, "btnCancel");
             });
             Assert.Equal(new[] { "<ContentType> NewsItem", "<Field> NewsBody", "<ListTemplate> NewsList", "<Module> Module", "<Module> NewsPart" }, shown);
         }
@@ -334,7 +334,7 @@ namespace SPVisualDev.Tests
                 m_answers.Enqueue(Answer(DialogResult.Cancel));
                 Click(editor, "btnOK");
                 m_answers.Enqueue(Answer(DialogResult.OK));
-                editor.Close();
+                Click(editor, "btnCancel");
             });
             Assert.Equal(2, m_titles.Count(t => t == "Validation error."));
             Assert.Equal(before, File.ReadAllText(Path.Combine(m_feature, "Elements.xml")));
