@@ -54,6 +54,8 @@ namespace SPVisualDev
             AddCommand("ActivateFeature", "Activate feature", "Activate the feature on its targets.", "Folder");
             AddCommand("DeactivateFeature", "Deactivate feature", "Deactivate the feature on its targets.", "Folder");
             AddCommand("UninstallFeature", "Uninstall feature", "Uninstall the feature from the farm.", "Folder");
+            AddCommand("FeatureEditor", "Feature editor", "Edit the feature: its properties, elements and activation dependencies.", "Folder");
+            AddCommand("RefreshFeatureFile", "Refresh Feature.xml", "Rewrite Feature.xml and the element manifests of the feature.", "Folder");
         }
 
         public void OnDisconnection(ext_DisconnectMode disconnectMode, ref Array custom)
@@ -89,6 +91,8 @@ namespace SPVisualDev
                 case "ActivateFeature":
                 case "DeactivateFeature":
                 case "UninstallFeature":
+                case "FeatureEditor":
+                case "RefreshFeatureFile":
                     return GetSelectedFeatureFolder() != null;
                 default:
                     return false;
@@ -131,6 +135,14 @@ namespace SPVisualDev
                     case "ActivateFeature":
                     case "DeactivateFeature":
                         ActivateFeature(GetSelectedFeatureFolder(), commandName.EndsWith(".ActivateFeature"));
+                        break;
+                    case "FeatureEditor":
+                        using (DialogFeatureEditor dlg = new DialogFeatureEditor(GetSelectedFeatureFolder(), this))
+                            dlg.ShowDialog();
+                        break;
+                    case "RefreshFeatureFile":
+                        if (!Common.RefreshFeatureFile(GetSelectedFeatureFolder()))
+                            throw new Exception("Feature.xml of '" + GetSelectedFeatureFolder().Name + "' could not be refreshed.");
                         break;
                     default:
                         handled = false;
