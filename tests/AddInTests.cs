@@ -80,7 +80,7 @@ namespace SPVisualDev.Tests
             VsCommand command = m_host.Dte.Commands.Single(c => c.Name == "SPVisualDev.Connect.ArtifactConfig");
             VsCommandBarPopup popup = m_host.Dte.CommandBars.Single(b => b.Name == "Project").Controls.OfType<VsCommandBarPopup>().Single();
             Assert.Equal("SPVisualDev", popup.Caption);
-            Assert.Same(command, Assert.Single(popup.CommandBar.Controls).Command);
+            Assert.Contains(popup.CommandBar.Controls, c => c.Command == command);
 
             Assert.True(m_host.IsEnabled("ArtifactConfig", "SPProject"));
             Assert.False(m_host.IsEnabled("ArtifactConfig", "PlainProject"));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using EnvDTE;
@@ -28,6 +29,7 @@ namespace SPVisualDev
         private AddIn _addInInstance;
         private SpecialSolution m_special_solution;
         private DebugHelper m_debug_helper;
+        private BuildEvents m_build_events;
 
         public SpecialSolution SpecialSolution
         {
@@ -46,6 +48,18 @@ namespace SPVisualDev
             m_debug_helper = new DebugHelper(_applicationObject);
 
             AddCommand("ArtifactConfig", "Artifact config", "Edit the SPVisualDev settings of the project.", "Project");
+            AddCommand("Deploy", "Deploy", "Build the solution package and deploy it to the chosen web applications.", "Project", "Solution");
+            AddCommand("IncludedAssemblies", "Included assemblies", "Choose the referenced assemblies that go with the project.", "Project");
+            AddCommand("PushDown", "Push down", "Copy the files into the 12 hive.", "Project", "Folder", "Item");
+            AddCommand("ExcludeFromPushDown", "Exclude from push down", "Leave this out when pushing down.", "Folder", "Item");
+            AddCommand("IncludeInPushDown", "Include in push down", "Push this down again.", "Folder", "Item");
+            AddCommand("AttachDebugger", "Attach debugger", "Attach the debugger to the worker process of the debug target.", "Project");
+            AddCommand("SelectDebugTarget", "Select debug target", "Choose the page or web application to debug.", "Project");
+            AddCommand("DebugPage", "Debug this application page", "Open the page and attach the debugger to its worker process.", "Item");
+            AddCommand("AttachToService", "Attach to SPVisualDev service", "Attach the debugger to the SPVisualDev service.", "Project");
+            AddCommand("StopDebugger", "Stop debugger", "Stop debugging.", "Project");
+            m_build_events = _applicationObject.Events.BuildEvents;
+            m_build_events.OnBuildProjConfigDone += OnBuildProjConfigDone;
         }
 
         public void OnDisconnection(ext_DisconnectMode disconnectMode, ref Array custom)
@@ -73,7 +87,24 @@ namespace SPVisualDev
             switch (command)
             {
                 case "ArtifactConfig":
+                case "IncludedAssemblies":
+                case "AttachDebugger":
+                case "SelectDebugTarget":
+                case "AttachToService":
                     return GetSelectedSpecialProject() != null;
+                case "Deploy":
+                    return GetSelectedSpecialProject() != null || IsSolutionWithSpecialProjectSelected();
+                case "PushDown":
+                    return GetSelectedSpecialProject() != null || GetSelected12HivePath() != null;
+                case "ExcludeFromPushDown":
+                    return GetSelected12HivePath() != null && !SpecialSolution.GetSpecialProject(GetSelectedSpecialItem().ContainingProject).PushDown.IsPathExcluded(GetSelected12HivePath());
+                case "IncludeInPushDown":
+                    return GetSelected12HivePath() != null && SpecialSolution.GetSpecialProject(GetSelectedSpecialItem().ContainingProject).PushDown.ExcludedPaths.Contains(GetSelected12HivePath().ToLower());
+                case "DebugPage":
+                    string page = GetSelected12HivePath();
+                    return page != null && page.StartsWith(@"12\TEMPLATE\LAYOUTS\", StringComparison.OrdinalIgnoreCase) && page.EndsWith(".aspx", StringComparison.OrdinalIgnoreCase);
+                case "StopDebugger":
+                    return _applicationObject.Debugger.CurrentMode != dbgDebugMode.dbgDesignMode;
                 default:
                     return false;
             }
@@ -90,6 +121,40 @@ namespace SPVisualDev
                 {
                     case "ArtifactConfig":
                         ArtifactConfig(GetSelectedSpecialProject());
+                        break;
+                    case "Deploy":
+                        Deploy(GetSelectedSpecialProject());
+                        break;
+                    case "IncludedAssemblies":
+                        using (DialogIncludedAssemblies dlg = new DialogIncludedAssemblies(SpecialSolution.GetSpecialProject(GetSelectedSpecialProject())))
+                            dlg.ShowDialog();
+                        break;
+                    case "PushDown":
+                        ProjectItem item = GetSelectedSpecialItem();
+                        if (item == null) item = GetSelectedSpecialProject().ProjectItems.Item("12");
+                        Deployment.PushDown(SpecialSolution.GetSpecialProject(item.ContainingProject), item);
+                        break;
+                    case "ExcludeFromPushDown":
+                    case "IncludeInPushDown":
+                        PushDownManager pushDown = SpecialSolution.GetSpecialProject(GetSelectedSpecialItem().ContainingProject).PushDown;
+                        if (commandName.EndsWith(".ExcludeFromPushDown")) pushDown.AddPath(GetSelected12HivePath(), true);
+                        else pushDown.DeletePath(GetSelected12HivePath(), true);
+                        pushDown.WriteSettings();
+                        break;
+                    case "AttachDebugger":
+                        m_debug_helper.AttachDebugger(SpecialSolution.GetSpecialProject(GetSelectedSpecialProject()), false);
+                        break;
+                    case "SelectDebugTarget":
+                        m_debug_helper.OpenDebugTargetDialog(SpecialSolution.GetSpecialProject(GetSelectedSpecialProject()), true);
+                        break;
+                    case "DebugPage":
+                        DebugPage(GetSelectedSpecialItem());
+                        break;
+                    case "AttachToService":
+                        m_debug_helper.AttachDebuggerToSPVisualDevService(SpecialSolution.GetSpecialProject(GetSelectedSpecialProject()));
+                        break;
+                    case "StopDebugger":
+                        m_debug_helper.StopDebugger();
                         break;
                     default:
                         handled = false;
@@ -111,6 +176,52 @@ namespace SPVisualDev
                 dlg.ShowDialog();
         }
 
+        /// <summary>
+        /// Deploys the project, or each SPVisualDev project of the solution for none, to the web
+        /// applications chosen in the deploy target dialog.
+        /// </summary>
+        private void Deploy(Project project)
+        {
+            List<string> targets;
+            using (DialogDeployTargetSelector dlg = new DialogDeployTargetSelector(_applicationObject, SpecialSolution, project))
+            {
+                if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK) return;
+                targets = dlg.GetTargetWebApplications();
+            }
+            foreach (Project p in project == null ? (System.Collections.IEnumerable)_applicationObject.Solution.Projects : new Project[] { project })
+            {
+                if (!Common.CheckIfSpecialProject(p)) continue;
+                SpecialProject specialProject = SpecialSolution.GetSpecialProject(p);
+                specialProject.ReloadServiceProxy();
+                Deployment.Deploy(specialProject, targets.ToArray());
+            }
+        }
+
+        /// <summary>Debugs the application page at its place under the debug target's web application.</summary>
+        private void DebugPage(ProjectItem page)
+        {
+            SpecialProject specialProject = SpecialSolution.GetSpecialProject(page.ContainingProject);
+            string url = specialProject.GetUserSettingsValue("DebugTargetURL");
+            if (string.IsNullOrEmpty(url)) url = m_debug_helper.OpenDebugTargetDialog(specialProject, false);
+            if (url != null) m_debug_helper.AttachDebugger(specialProject, page, new Uri(url).GetLeftPart(UriPartial.Authority));
+        }
+
+        /// <summary>After a good build of an SPVisualDev project that uses the service, its assemblies are installed.</summary>
+        private void OnBuildProjConfigDone(string Project, string ProjectConfig, string Platform, string SolutionConfig, bool Success)
+        {
+            try
+            {
+                Project project = _applicationObject.Solution.Projects.Item(Project);
+                if (!Success || !Common.CheckIfSpecialProject(project)) return;
+                SpecialProject specialProject = SpecialSolution.GetSpecialProject(project);
+                if (specialProject.UseService) Deployment.InstallBuiltAssemblies(specialProject);
+            }
+            catch (Exception ex)
+            {
+                DialogError.ShowError(ex);
+            }
+        }
+
         public bool BuildProject(Project project, bool WaitForBuildToFinish, bool ReturnFalseOnFailure)
         {
             return Common.BuildProject(project, WaitForBuildToFinish, ReturnFalseOnFailure);
@@ -130,6 +241,24 @@ namespace SPVisualDev
             SelectedItems items = _applicationObject.SelectedItems;
             if (items.Count != 1 || items.Item(1).ProjectItem == null) return null;
             return Common.CheckIfSpecialProject(items.Item(1).ProjectItem.ContainingProject) ? items.Item(1).ProjectItem : null;
+        }
+
+        /// <summary>The path of the selected item of an SPVisualDev project when it is under its 12 folder, else null.</summary>
+        private string GetSelected12HivePath()
+        {
+            ProjectItem item = GetSelectedSpecialItem();
+            string path = item == null ? null : Common.GetProjectItemPath(item, true);
+            return path != null && (path.Equals("12") || path.StartsWith("12\\")) ? path : null;
+        }
+
+        /// <summary>True when the solution node is selected and the solution has an SPVisualDev project.</summary>
+        private bool IsSolutionWithSpecialProjectSelected()
+        {
+            SelectedItems items = _applicationObject.SelectedItems;
+            if (items.Count != 1 || items.Item(1).Project != null || items.Item(1).ProjectItem != null) return false;
+            foreach (Project project in _applicationObject.Solution.Projects)
+                if (Common.CheckIfSpecialProject(project)) return true;
+            return false;
         }
 
         /// <summary>The selected folder when it is a feature folder, 12\TEMPLATE\FEATURES\&lt;name&gt;, else null.</summary>

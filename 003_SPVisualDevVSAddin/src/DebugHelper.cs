@@ -465,6 +465,7 @@ namespace SPVisualDev.VSAddin
             }
             catch (Exception ex)
             {
+                _debug_wp_process_id = 0;
                 DialogError.ShowError(ex,
                     "Failed to attach debugger. For remote debugging please read the msdn article http://msdn.microsoft.com/en-us/library/y7f5zaaa.aspx.", false);
 

@@ -191,6 +191,11 @@ namespace SPVisualDev.VSAddin
                 return null;
         }
 
+        public void SetUserSettingsValue(string Key, string Value)
+        {
+            SetUserSettingsValue(Key, Value, false);
+        }
+
         public void SetUserSettingsValue(string Key, string Value, Boolean WriteImmediately)
         {
             // A null value is stored as an empty element, so a later read returns an empty string

@@ -59,6 +59,11 @@ namespace SPVisualDev.VSAddin
             return setting == null ? null : setting.Value;
         }
 
+        public void SetUserSettingsValue(string Key, string Value)
+        {
+            SetUserSettingsValue(Key, Value, false);
+        }
+
         public void SetUserSettingsValue(string Key, string Value, bool WriteImmediately)
         {
             Settings.Root.SetElementValue(Key, Value ?? string.Empty);

@@ -27,10 +27,11 @@ namespace VisualStudio
         IDTExtensibility2 Extensibility { get { return (IDTExtensibility2)AddIn.Object; } }
         IDTCommandTarget CommandTarget { get { return (IDTCommandTarget)AddIn.Object; } }
 
-        /// <summary>A project ("Name") or one of its items ("Name\12\TEMPLATE").</summary>
+        /// <summary>The solution (""), a project ("Name") or one of its items ("Name\12\TEMPLATE").</summary>
         public object Find(string path)
         {
             string[] parts = path.Split(new[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return Dte.Solution;
             object node = Dte.Solution.Projects.Item(parts[0]);
             foreach (string part in parts.Skip(1))
                 node = (node is VsProject ? ((VsProject)node).ProjectItems : ((VsProjectItem)node).ProjectItems).Item(part);

@@ -40,6 +40,8 @@ namespace VisualStudio
         public VsGlobals Globals { get; private set; }
         public VsProjectItems ProjectItems { get { return new VsProjectItems(this, null); } }
         public VsLangProject Object { get { return new VsLangProject(this); } }
+        public VsConfigurationManager ConfigurationManager { get { return new VsConfigurationManager(this); } }
+        internal string OutputPath { get { return Property("OutputPath") == "" ? "bin\\Debug\\" : Property("OutputPath"); } }
 
         public VsProperties Properties
         {
@@ -285,14 +287,14 @@ namespace VisualStudio
         {
             string name = (string)index;
             object value = m_get(name);
-            return new VsProperty { Name = name, Value = value, Setter = m_set };
+            return new VsProperty { Name = name, m_value = value, Setter = m_set };
         }
     }
 
     [Automation(typeof(EnvDTE.Property))]
     public class VsProperty
     {
-        object m_value;
+        internal object m_value;
         internal Action<string, object> Setter;
 
         public string Name { get; set; }
@@ -361,7 +363,7 @@ namespace VisualStudio
             get
             {
                 return m_project.Xml.Root.Elements().SelectMany(g => g.Elements()).Where(r => r.Name.LocalName == "Reference")
-                    .Select(r => new VsReference { Name = ((string)r.Attribute("Include")).Split(',')[0].Trim() }).ToList();
+                    .Select(r => new VsReference { Name = ((string)r.Attribute("Include")).Split(',')[0].Trim(), Path = VsSolutionBuild.ReferencePath(m_project, r) }).ToList();
             }
         }
 
@@ -392,5 +394,6 @@ namespace VisualStudio
     public class VsReference
     {
         public string Name { get; set; }
+        public string Path { get; set; }
     }
 }

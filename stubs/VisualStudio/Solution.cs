@@ -24,6 +24,8 @@ namespace VisualStudio
             SelectedItems = new VsSelectedItems();
         }
 
+        public VsDebugger Debugger { get; } = new VsDebugger();
+        public VsEvents Events { get; } = new VsEvents();
         public VsSolution Solution { get; private set; }
         public VsAddIns AddIns { get; private set; }
         public VsCommands Commands { get; private set; }
@@ -46,6 +48,7 @@ namespace VisualStudio
         public VsDte DTE { get; private set; }
         public string Folder { get; private set; }
         public string FullName { get { return Folder + "\\" + Path.GetFileName(Folder) + ".sln"; } }
+        public VsSolutionBuild SolutionBuild { get { return new VsSolutionBuild(this); } }
 
         /// <summary>The projects: every subfolder that holds a project file.</summary>
         public VsProjects Projects

@@ -375,10 +375,6 @@ namespace SPVisualDev.VSAddin.Dialogs
 		{
 			try
 			{
-				// Reconnecting first means a failed connection goes to the catch below, so nothing
-				// is saved and the dialog stays open.
-				PopulateWebApplicationsList();
-
 				SaveConfig();
 
 				DialogResult = DialogResult.OK;
