@@ -42,6 +42,8 @@ namespace VisualStudio
         public VsProjectItems ProjectItems { get { return new VsProjectItems(this, null); } }
         public VsLangProject Object { get { return new VsLangProject(this); } }
         public VsCodeModel CodeModel { get { return m_codeModel ?? (m_codeModel = new VsCodeModel(this)); } }
+        public VsConfigurationManager ConfigurationManager { get { return new VsConfigurationManager(this); } }
+        internal string OutputPath { get { return Property("OutputPath") == "" ? "bin\\Debug\\" : Property("OutputPath"); } }
 
         public VsProperties Properties
         {
@@ -376,7 +378,7 @@ namespace VisualStudio
             get
             {
                 return m_project.Xml.Root.Elements().SelectMany(g => g.Elements()).Where(r => r.Name.LocalName == "Reference")
-                    .Select(r => new VsReference { Name = ((string)r.Attribute("Include")).Split(',')[0].Trim() }).ToList();
+                    .Select(r => new VsReference { Name = ((string)r.Attribute("Include")).Split(',')[0].Trim(), Path = VsSolutionBuild.ReferencePath(m_project, r) }).ToList();
             }
         }
 
@@ -407,5 +409,6 @@ namespace VisualStudio
     public class VsReference
     {
         public string Name { get; set; }
+        public string Path { get; set; }
     }
 }
