@@ -546,7 +546,7 @@ namespace SPVisualDev
                 domaininfo.ApplicationBase = Path.GetDirectoryName(GetTargetPath(templateRoot.ContainingProject));
                 domaininfo.ApplicationName = "SPVisualDev_appl_" + Guid.NewGuid().ToString("N");
                 domain = AppDomain.CreateDomain("SPVisualDev_appdomain_" + Guid.NewGuid().ToString("N"), null, domaininfo);
-                Worker worker = (Worker)domain.CreateInstanceAndUnwrap(Assembly.GetExecutingAssembly().GetName().FullName, "SPVisualDev.Worker");
+                Worker worker = (Worker)domain.CreateInstanceFromAndUnwrap(Assembly.GetExecutingAssembly().Location, "SPVisualDev.Worker");
 
                 FieldsInAssembly = worker.GetWSSFieldsInAssembly(GetTargetPath(project_item.ContainingProject), false);
 

@@ -54,6 +54,8 @@ namespace SPVisualDev
             AddCommand("ActivateFeature", "Activate feature", "Activate the feature on its targets.", "Folder");
             AddCommand("DeactivateFeature", "Deactivate feature", "Deactivate the feature on its targets.", "Folder");
             AddCommand("UninstallFeature", "Uninstall feature", "Uninstall the feature from the farm.", "Folder");
+            AddCommand("MakeEntityClasses", "Make entity classes", "Generate the entity classes of the feature's fields, content types and lists.", "Folder", "Item");
+            AddCommand("ImportSPDlls", "Import SP dlls", "Copy the SharePoint assemblies from the server into the project and reference them.", "Project");
         }
 
         public void OnDisconnection(ext_DisconnectMode disconnectMode, ref Array custom)
@@ -90,6 +92,13 @@ namespace SPVisualDev
                 case "DeactivateFeature":
                 case "UninstallFeature":
                     return GetSelectedFeatureFolder() != null;
+                case "MakeEntityClasses":
+                    ProjectItem entityFile = GetSelectedSpecialItem();
+                    string[] entityPath = entityFile == null ? new string[0] : Common.GetProjectItemPath(entityFile, true).Trim('\\').Split('\\');
+                    return GetSelectedFeatureFolder() != null || (entityPath.Length == 5 && entityFile.Name.EndsWith(".cs", StringComparison.OrdinalIgnoreCase)
+                        && string.Join("\\", entityPath, 0, 3).Equals(@"12\TEMPLATE\FEATURES", StringComparison.OrdinalIgnoreCase));
+                case "ImportSPDlls":
+                    return GetSelectedSpecialProject() != null;
                 default:
                     return false;
             }
@@ -128,6 +137,13 @@ namespace SPVisualDev
                     case "ActivateFeature":
                     case "DeactivateFeature":
                         ActivateFeature(GetSelectedFeatureFolder(), commandName.EndsWith(".ActivateFeature"));
+                        break;
+                    case "MakeEntityClasses":
+                        feature = GetSelectedFeatureFolder();
+                        Common.MakeEntityClasses(feature ?? GetSelectedSpecialItem(), feature == null);
+                        break;
+                    case "ImportSPDlls":
+                        SpecialSolution.GetSpecialProject(GetSelectedSpecialProject()).ImportSPDlls();
                         break;
                     default:
                         handled = false;

@@ -279,6 +279,25 @@ namespace SPVisualDev.VSAddin
             }
         }
 
+        /// <summary>
+        /// Copies the SharePoint assemblies (ISAPI\Microsoft.SharePoint*.dll) of the connected
+        /// server's 12 hive into the project's SPDlls folder and references them.
+        /// </summary>
+        public void ImportSPDlls()
+        {
+            string folder = this.Project.Properties.Item("LocalPath").Value.ToString() + "SPDlls";
+            Directory.CreateDirectory(folder);
+            foreach (string file in this.ServiceProxy.EnumerateFilesIn12HiveDirectory("ISAPI"))
+            {
+                if (!file.StartsWith("Microsoft.SharePoint", StringComparison.OrdinalIgnoreCase) || !file.EndsWith(".dll", StringComparison.OrdinalIgnoreCase))
+                    continue;
+                using (Stream source = this.ServiceProxy.GetFileIn12Hive(@"ISAPI\" + file))
+                using (FileStream target = File.Create(folder + "\\" + file))
+                    source.CopyTo(target);
+                ((VSProject2)this.Project.Object).References.Add(folder + "\\" + file);
+            }
+        }
+
         public Boolean IsRemoteConfigFromSolution
         {
             get

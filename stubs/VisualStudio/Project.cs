@@ -276,7 +276,14 @@ namespace VisualStudio
         }
 
         public void Close(EnvDTE.vsSaveChanges Save) { ProjectItem.IsOpen = false; }
+
+        /// <summary>The document's text ("TextDocument").</summary>
+        public object Object(string ModelKind) { return new VsTextDocument(); }
     }
+
+    /// <summary>The text of an open document; the add-in calls none of its members.</summary>
+    [Automation(typeof(EnvDTE.TextDocument))]
+    public class VsTextDocument { }
 
     [Automation(typeof(EnvDTE.Properties))]
     public class VsProperties
@@ -358,7 +365,7 @@ namespace VisualStudio
         public VsReferences References { get { return new VsReferences(Project); } }
     }
 
-    /// <summary>The assembly references of the project file.</summary>
+    /// <summary>The assembly references of the project file; one added by its file keeps its path (HintPath, relative below the project).</summary>
     [Automation(typeof(VSLangProj.References))]
     public class VsReferences
     {
@@ -391,7 +398,10 @@ namespace VisualStudio
             VsReference existing = List.FirstOrDefault(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase));
             if (existing != null) return existing;
             XNamespace ns = m_project.Xml.Root.Name.Namespace;
-            m_project.Xml.Root.Add(new XElement(ns + "ItemGroup", new XElement(ns + "Reference", new XAttribute("Include", name))));
+            XElement reference = new XElement(ns + "Reference", new XAttribute("Include", name));
+            if (Path.IsPathRooted(bstrPath))
+                reference.Add(new XElement(ns + "HintPath", bstrPath.StartsWith(m_project.Folder + "\\") ? bstrPath.Substring(m_project.Folder.Length + 1) : bstrPath));
+            m_project.Xml.Root.Add(new XElement(ns + "ItemGroup", reference));
             m_project.SaveXml();
             return new VsReference { Name = name };
         }

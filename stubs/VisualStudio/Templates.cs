@@ -180,9 +180,10 @@ namespace VisualStudio
             return Regex.Replace(text, @"\$\w+\$", m => parameters.ContainsKey(m.Value) ? parameters[m.Value] : m.Value);
         }
 
+        /// <summary>An identifier made of the name, as Visual Studio makes it: "12" gives "_12".</summary>
         static string Safe(string name)
         {
-            return Regex.Replace(name, @"[^\w]", "_");
+            return Regex.Replace(Regex.Replace(name, @"[^\w]", "_"), @"^\d", "_$0");
         }
     }
 }
