@@ -42,8 +42,9 @@ namespace VisualStudio
             string args = "-nologo -debug -target:" + (project.Property("OutputType") == "Exe" ? "exe" : "library") + " -out:" + Quote(output);
             if (project.Property("SignAssembly").Equals("true", StringComparison.OrdinalIgnoreCase))
                 args += " -keyfile:" + Quote(project.DiskPath(project.Property("AssemblyOriginatorKeyFile")));
-            foreach (XElement reference in project.Xml.Root.Descendants().Where(r => r.Name.LocalName == "Reference"))
-                args += " -r:" + Quote(ReferencePath(project, reference));
+            string[] references = project.Xml.Root.Descendants().Where(r => r.Name.LocalName == "Reference").Select(r => ReferencePath(project, r)).ToArray();
+            foreach (string reference in references)
+                args += " -r:" + Quote(reference);
             foreach (string file in Directory.GetFiles(project.Folder, "*.cs", SearchOption.AllDirectories))
             {
                 string relative = file.Substring(project.Folder.Length + 1);
@@ -56,8 +57,12 @@ namespace VisualStudio
                 string messages = compiler.StandardOutput.ReadToEnd() + compiler.StandardError.ReadToEnd();
                 compiler.WaitForExit();
                 Console.WriteLine("------ Build started: Project: " + project.Name + " ------" + Environment.NewLine + messages.Trim());
-                return compiler.ExitCode == 0;
+                if (compiler.ExitCode != 0) return false;
             }
+            // Copy Local: the referenced files that are not the framework's go beside the output
+            foreach (string reference in references.Where(File.Exists))
+                File.Copy(reference, Path.Combine(Path.GetDirectoryName(output), Path.GetFileName(reference)), true);
+            return true;
         }
 
         /// <summary>The file of a reference: its HintPath, else an assembly of that name beside devenv, else the framework's.</summary>
