@@ -137,10 +137,10 @@ namespace SPVisualDev.VSAddin
             if (project.PushDown.IsPathExcluded(path)) return;
             string hivePath = SharePointLibrary.GetSharePointInstallPath() + path.Substring(2);
 
-            if (item.Kind == Constants.vsProjectItemKindPhysicalFolder && path.Contains("\\"))
+            if (item.Kind == Constants.vsProjectItemKindPhysicalFolder)
             {
-                if (service != null) service.CreateDirectoryIn12Hive(path);
-                else Directory.CreateDirectory(hivePath);
+                if (service == null) Directory.CreateDirectory(hivePath);
+                else if (path.Contains("\\")) service.CreateDirectoryIn12Hive(path);
             }
             else if (!Common.ShouldIgnoreFile(item.Name, null))
             {
