@@ -56,6 +56,7 @@ namespace SPVisualDev
             AddCommand("UninstallFeature", "Uninstall feature", "Uninstall the feature from the farm.", "Folder");
             AddCommand("FeatureEditor", "Feature editor", "Edit the feature: its properties, elements and activation dependencies.", "Folder");
             AddCommand("RefreshFeatureFile", "Refresh Feature.xml", "Rewrite Feature.xml and the element manifests of the feature.", "Folder");
+            AddCommand("RefreshEventReceivers", "Refresh event receivers", "Build the project and write the feature's event receiver registrations from its assembly.", "Folder");
         }
 
         public void OnDisconnection(ext_DisconnectMode disconnectMode, ref Array custom)
@@ -93,6 +94,7 @@ namespace SPVisualDev
                 case "UninstallFeature":
                 case "FeatureEditor":
                 case "RefreshFeatureFile":
+                case "RefreshEventReceivers":
                     return GetSelectedFeatureFolder() != null;
                 default:
                     return false;
@@ -143,6 +145,14 @@ namespace SPVisualDev
                     case "RefreshFeatureFile":
                         if (!Common.RefreshFeatureFile(GetSelectedFeatureFolder()))
                             throw new Exception("Feature.xml of '" + GetSelectedFeatureFolder().Name + "' could not be refreshed.");
+                        break;
+                    case "RefreshEventReceivers":
+                        feature = GetSelectedFeatureFolder();
+                        Common.BuildProject(feature.ContainingProject, true, false);
+                        FeatureManager manager = new FeatureManager(SpecialSolution.GetSpecialProject(feature.ContainingProject), feature);
+                        manager.ReadContent();
+                        manager.GenerateEventReceivers();
+                        manager.WriteContent(false);
                         break;
                     default:
                         handled = false;

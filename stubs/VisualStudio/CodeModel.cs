@@ -62,7 +62,11 @@ namespace VisualStudio
         public VsTextPoint StartPoint { get { return new VsTextPoint(Node.SyntaxTree.FilePath, Node.Span.Start); } }
         public VsTextPoint EndPoint { get { return new VsTextPoint(Node.SyntaxTree.FilePath, Node.Span.End); } }
         public string Namespace { get { return m_name; } }
-        public string Value { get { return ((AttributeArgumentSyntax)Node).Expression.ToString(); } }
+        /// <summary>An attribute argument's expression; an attribute's arguments as written.</summary>
+        public string Value
+        {
+            get { return Node is AttributeSyntax ? ((AttributeSyntax)Node).ArgumentList?.Arguments.ToString() ?? "" : ((AttributeArgumentSyntax)Node).Expression.ToString(); }
+        }
 
         public string Name
         {
@@ -154,6 +158,16 @@ namespace VisualStudio
             string indent = text.Substring(CSharpFiles.LineStart(text, n.SpanStart), n.SpanStart - CSharpFiles.LineStart(text, n.SpanStart));
             CSharpFiles.Replace(n.SyntaxTree.FilePath, at, at, indent + "[" + Name + (string.IsNullOrEmpty(Value) ? "" : "(" + Value + ")") + "]" + NewLine(text));
             return Child(vsCMElement.vsCMElementAttribute, Name);
+        }
+
+        /// <summary>Deletes an attribute, with its brackets and line when it stands alone in them.</summary>
+        public void Delete()
+        {
+            SyntaxNode n = Node.Parent.ChildNodes().OfType<AttributeSyntax>().Count() == 1 ? Node.Parent : Node;
+            string text = n.SyntaxTree.GetText().ToString();
+            int start = CSharpFiles.LineStart(text, n.SpanStart);
+            if (text.Substring(start, n.SpanStart - start).Trim() != "") start = n.SpanStart;
+            CSharpFiles.Replace(n.SyntaxTree.FilePath, start, n.FullSpan.End, "");
         }
 
         public void Remove(object Element)

@@ -45,6 +45,8 @@ namespace SPVisualDev.VSAddin.Dialogs
                 foreach (XmlNode node in elements.DocumentElement.ChildNodes)
                     if (node is XmlElement) NewElementInfo(manifest.GetAttribute("Location"), (XmlElement)node, false);
             }
+            if (m_elements.Exists(delegate(ElementInfo e) { return e.ElementName == "ListTemplate" || e.ElementName == "ContentType"; }))
+                ReadAttachedEventReceiverClasses(m_feature_folder.ContainingProject.CodeModel.CodeElements);
             m_activation_dependencies.Clear();
             foreach (XmlElement dependency in m_feature_xml.GetElementsByTagName("ActivationDependency", Common.C_MS_SHAREPOINT_XMLNS))
                 m_activation_dependencies.Add(new Guid(Common.GetXmlAttribute(dependency, "FeatureId")));
@@ -225,10 +227,120 @@ namespace SPVisualDev.VSAddin.Dialogs
                 WriteManifest(info.ElementFileName, false);
         }
 
-        /// <summary>Receivers come with the event receiver classes; not yet written.</summary>
+        /// <summary>
+        /// Gives the classes newly attached to a list template or content type the Category that the
+        /// worker looks for (see EventReceiverCategory) and takes it from those detached; after such a
+        /// change the project is built. Then each manifest's receivers are made afresh from the built
+        /// assembly, those of this assembly dropped first, so that a renamed class leaves none behind.
+        /// </summary>
         public void GenerateEventReceivers()
         {
-            throw new NotImplementedException("Event receiver generation is not part of the add-in yet.");
+            Project project = m_feature_folder.ContainingProject;
+            bool changed = false;
+            foreach (ElementInfo element in m_elements)
+                foreach (CodeClass c in element.AttachedEventReceiverClassesInit)
+                    if (!element.AttachedEventReceiverClasses.Exists(delegate(CodeClass n) { return n.FullName == c.FullName; }))
+                    {
+                        SetCategory(c, null);
+                        changed = true;
+                    }
+            foreach (ElementInfo element in m_elements)
+            {
+                foreach (CodeClass c in element.AttachedEventReceiverClasses)
+                    if (!element.AttachedEventReceiverClassesInit.Exists(delegate(CodeClass n) { return n.FullName == c.FullName; }))
+                    {
+                        SetCategory(c, EventReceiverCategory(element));
+                        changed = true;
+                    }
+                element.AttachedEventReceiverClassesInit = new List<CodeClass>(element.AttachedEventReceiverClasses);
+            }
+            if (changed) Common.BuildProject(project, true, false);
+
+            string assembly = project.Properties.Item("AssemblyName").Value + ",";
+            foreach (XmlDocument manifest in m_manifests.Values)
+            {
+                XmlDocument input = (XmlDocument)manifest.Clone();
+                XmlNamespaceManager ns = EventNamespaces(input);
+                foreach (XmlNode receiver in input.SelectNodes("//ns:Receiver[starts-with(ns:Assembly, '" + assembly + "')] | //spe:Receiver[starts-with(spe:Assembly, '" + assembly + "')]", ns))
+                    receiver.ParentNode.RemoveChild(receiver);
+                string[] result = Common.RefreshEventReceivers(m_feature_xml.OuterXml, input.OuterXml, Common.GetTargetPath(project), m_feature_folder.Name, FeatureID);
+                if (result == null) return;
+                input.LoadXml(result[1]);
+                MergeReceivers(manifest, input);
+            }
+        }
+
+        /// <summary>"FEATUREID_LISTNAME" (the feature ID without hyphens) for a list template, the ID for a content type.</summary>
+        private string EventReceiverCategory(ElementInfo Element)
+        {
+            if (Element.ElementName == "ContentType") return Common.GetXmlAttribute(Element.XmlElementNode, "ID");
+            return FeatureID.Replace("-", "").Trim('{', '}').ToUpper() + "_" + Common.GetXmlAttribute(Element.XmlElementNode, "Name").ToUpper();
+        }
+
+        /// <summary>Takes the class's Category attribute away and, unless Category is null, writes it anew.</summary>
+        private static void SetCategory(CodeClass Class, string Category)
+        {
+            foreach (CodeElement attribute in Class.Attributes)
+                if (attribute.Name == "Category" || attribute.Name == "System.ComponentModel.Category")
+                {
+                    ((CodeAttribute)attribute).Delete();
+                    break;
+                }
+            if (Category != null) Class.AddAttribute("System.ComponentModel.Category", "\"" + Category + "\"", -1);
+        }
+
+        /// <summary>
+        /// The project's classes that carry the Category of one of the list templates or content types
+        /// become their attached event receiver classes.
+        /// </summary>
+        private void ReadAttachedEventReceiverClasses(CodeElements Elements)
+        {
+            foreach (CodeElement e in Elements)
+            {
+                if (e is CodeNamespace) ReadAttachedEventReceiverClasses(((CodeNamespace)e).Members);
+                if (!(e is CodeClass)) continue;
+                foreach (CodeElement attribute in ((CodeClass)e).Attributes)
+                {
+                    if (attribute.Name != "Category" && attribute.Name != "System.ComponentModel.Category") continue;
+                    string category = ((CodeAttribute)attribute).Value.Trim('"');
+                    foreach (ElementInfo element in m_elements)
+                        if ((element.ElementName == "ListTemplate" || element.ElementName == "ContentType") && string.Compare(EventReceiverCategory(element), category, true) == 0)
+                        {
+                            element.AttachedEventReceiverClasses.Add((CodeClass)e);
+                            element.AttachedEventReceiverClassesInit.Add((CodeClass)e);
+                        }
+                }
+            }
+        }
+
+        private static XmlNamespaceManager EventNamespaces(XmlDocument Document)
+        {
+            XmlNamespaceManager ns = new XmlNamespaceManager(Document.NameTable);
+            ns.AddNamespace("ns", Common.C_MS_SHAREPOINT_XMLNS);
+            ns.AddNamespace("spe", Common.C_MS_SHAREPOINT_EVENTS_NS);
+            return ns;
+        }
+
+        /// <summary>
+        /// Puts the receivers of the worker's manifest into ours: the list receivers and each content
+        /// type's XmlDocuments. Our element nodes stay, as the property sheets hold them.
+        /// </summary>
+        private static void MergeReceivers(XmlDocument Manifest, XmlDocument Result)
+        {
+            XmlNamespaceManager ns = EventNamespaces(Manifest);
+            foreach (XmlNode receivers in Manifest.SelectNodes("ns:Elements/ns:Receivers", ns))
+                Manifest.DocumentElement.RemoveChild(receivers);
+            foreach (XmlNode receivers in Result.SelectNodes("ns:Elements/ns:Receivers", EventNamespaces(Result)))
+                Manifest.DocumentElement.AppendChild(Manifest.ImportNode(receivers, true));
+            foreach (XmlElement contentType in Manifest.SelectNodes("ns:Elements/ns:ContentType", ns))
+            {
+                XmlNode old = contentType.SelectSingleNode("ns:XmlDocuments", ns);
+                XmlNode fresh = Result.SelectSingleNode("ns:Elements/ns:ContentType[@ID='" + contentType.GetAttribute("ID") + "']/ns:XmlDocuments", EventNamespaces(Result));
+                if (fresh != null) fresh = Manifest.ImportNode(fresh, true);
+                if (old != null && fresh != null) contentType.ReplaceChild(fresh, old);
+                else if (old != null) contentType.RemoveChild(old);
+                else if (fresh != null) contentType.AppendChild(fresh);
+            }
         }
 
         public ICollection<Guid> ActivationDependencies

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using EnvDTE;
 
@@ -90,6 +91,23 @@ namespace SPVisualDev.VSAddin.Dialogs.PropertySheets
         {
             get { return hidden; }
             set { hidden = value; }
+        }
+
+        /// <summary>
+        /// The classes attached as event receivers. The feature manager reads the ID from the element
+        /// node, so the sheet's values are written to it first.
+        /// </summary>
+        [Category("Event receivers")]
+        [Description("Classes receiving the events of items of this content type")]
+        [Editor(typeof(EventClassCollectionEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        public List<CodeClass> EventReceiverClasses
+        {
+            get { return ElementInfo.AttachedEventReceiverClasses; }
+            set
+            {
+                ElementInfo.XmlElementNode = PropXmlNode;
+                ElementInfo.AttachedEventReceiverClasses = value;
+            }
         }
 
         public override string ToString()

@@ -171,6 +171,23 @@ namespace SPVisualDev.VSAddin.Dialogs.PropertySheets
             set { hidden = value; }
         }
 
+        /// <summary>
+        /// The classes attached as event receivers. The feature manager reads the name from the element
+        /// node, so the sheet's values are written to it first.
+        /// </summary>
+        [Category("Event receivers")]
+        [Description("Classes receiving the events of lists made from this template")]
+        [Editor(typeof(EventClassCollectionEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        public List<CodeClass> EventReceiverClasses
+        {
+            get { return ElementInfo.AttachedEventReceiverClasses; }
+            set
+            {
+                ElementInfo.XmlElementNode = PropXmlNode;
+                ElementInfo.AttachedEventReceiverClasses = value;
+            }
+        }
+
         public override string ToString()
         {
             String s = Name;
