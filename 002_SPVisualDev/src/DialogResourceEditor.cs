@@ -14,6 +14,7 @@ using System.Resources;
 using EnvDTE;
 using EnvDTE80;
 using Microsoft.VisualStudio.CommandBars;
+using SPVisualDev.VSAddin.Dialogs;
 
 namespace SPVisualDev
 {
