@@ -117,7 +117,7 @@ namespace SPVisualDev
                 domain = AppDomain.CreateDomain("SPVisualDev_appdomain_" + Guid.NewGuid().ToString("N"), null, domaininfo);
                 // Worker is created inside the new domain and used through a proxy, so everything
                 // it loads stays in that domain.
-                Worker worker = (Worker)domain.CreateInstanceAndUnwrap(Assembly.GetExecutingAssembly().GetName().FullName, "SPVisualDev.Worker");
+                Worker worker = (Worker)domain.CreateInstanceFromAndUnwrap(Assembly.GetExecutingAssembly().Location, "SPVisualDev.Worker");
                 string[] result = worker.GenerateEventReceiverXML(FeatureXml, ManifestXml, TargetAssemblyPath, FeatureName, FeatureId);
                 // A null result from the worker is treated as an unsigned assembly that has
                 // receivers; the caller then gets its input back unchanged.

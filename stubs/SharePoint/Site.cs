@@ -294,11 +294,22 @@ namespace Microsoft.SharePoint
         ModStat, Error, ContentTypeId, PageSeparator, ThreadIndex, WorkflowStatus, AllDayEvent, WorkflowEventType
     }
 
-    /// <summary>Base of item event receivers; the add-in only reads its name.</summary>
-    public class SPItemEventReceiver { }
+    /// <summary>Base of item event receivers; the add-in reads its name, receiver classes override its events.</summary>
+    public class SPItemEventReceiver
+    {
+        public virtual void ItemAdding(SPItemEventProperties properties) { }
+        public virtual void ItemAdded(SPItemEventProperties properties) { }
+    }
 
-    /// <summary>Base of list event receivers; the add-in only reads its name.</summary>
-    public class SPListEventReceiver { }
+    public class SPItemEventProperties { }
+
+    /// <summary>Base of list event receivers; the add-in reads its name, receiver classes override its events.</summary>
+    public class SPListEventReceiver
+    {
+        public virtual void FieldAdded(SPListEventProperties properties) { }
+    }
+
+    public class SPListEventProperties { }
 
     public class SPElementDefinitionCollection : List<SPElementDefinition> { }
 
