@@ -15,7 +15,7 @@ namespace SPVisualDev.Tests
     /// feature of a copy of the sample solution; in the service's collection for its farm and 12 hive.
     /// </summary>
     [Collection("service")]
-    public class FeatureEditorTests : IDisposable
+    public partial class FeatureEditorTests : IDisposable
     {
         static readonly XNamespace Sp = "http://schemas.microsoft.com/sharepoint/";
         readonly string m_solution = Path.Combine(Path.GetTempPath(), "spvd-fe-" + Guid.NewGuid().ToString("N"));

@@ -43,7 +43,11 @@ namespace VisualStudio
             if (project.Property("SignAssembly").Equals("true", StringComparison.OrdinalIgnoreCase))
                 args += " -keyfile:" + Quote(project.DiskPath(project.Property("AssemblyOriginatorKeyFile")));
             foreach (XElement reference in project.Xml.Root.Descendants().Where(r => r.Name.LocalName == "Reference"))
+            {
                 args += " -r:" + Quote(ReferencePath(project, reference));
+                // copied beside the output, as Visual Studio does with a reference that is not the framework's
+                if (File.Exists(ReferencePath(project, reference))) File.Copy(ReferencePath(project, reference), Path.Combine(Path.GetDirectoryName(output), Path.GetFileName(ReferencePath(project, reference))), true);
+            }
             foreach (string file in Directory.GetFiles(project.Folder, "*.cs", SearchOption.AllDirectories))
             {
                 string relative = file.Substring(project.Folder.Length + 1);

@@ -60,7 +60,7 @@ namespace SPVisualDev.VSAddin.Dialogs
         {
             public UCProjectExplorer(Project Project)
             {
-                TreeView = new TreeView();
+                TreeView = new KeptSelectionTreeView();
                 TreeView.Name = "treeView";
                 TreeView.Dock = DockStyle.Fill;
                 this.Controls.Add(TreeView);
@@ -69,7 +69,7 @@ namespace SPVisualDev.VSAddin.Dialogs
                 root.Expand();
             }
 
-            public TreeView TreeView { get; private set; }
+            public KeptSelectionTreeView TreeView { get; private set; }
 
             private void AddItems(TreeNode Parent, ProjectItems Items)
             {
@@ -79,6 +79,27 @@ namespace SPVisualDev.VSAddin.Dialogs
                     node.Tag = item;
                     if (item.ProjectItems != null) AddItems(node, item.ProjectItems);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Keeps its selected node once the dialog is closed, where the caller reads it: .NET's tree
+        /// view does, Mono's forgets it with its window.
+        /// </summary>
+        public class KeptSelectionTreeView : TreeView
+        {
+            private TreeNode m_selected;
+
+            public new TreeNode SelectedNode
+            {
+                get { return IsHandleCreated ? base.SelectedNode : m_selected; }
+                set { base.SelectedNode = m_selected = value; }
+            }
+
+            protected override void OnAfterSelect(TreeViewEventArgs e)
+            {
+                m_selected = e.Node;
+                base.OnAfterSelect(e);
             }
         }
     }
