@@ -70,6 +70,8 @@ namespace SPVisualDev
             AddCommand("StopDebugger", "Stop debugger", "Stop debugging.", "Project");
             m_build_events = _applicationObject.Events.BuildEvents;
             m_build_events.OnBuildProjConfigDone += OnBuildProjConfigDone;
+            AddCommand("MakeEntityClasses", "Make entity classes", "Generate the entity classes of the feature's fields, content types and lists.", "Folder", "Item");
+            AddCommand("ImportSPDlls", "Import SP dlls", "Copy the SharePoint assemblies from the server into the project and reference them.", "Project");
         }
 
         public void OnDisconnection(ext_DisconnectMode disconnectMode, ref Array custom)
@@ -127,6 +129,13 @@ namespace SPVisualDev
                     return page != null && page.StartsWith(@"12\TEMPLATE\LAYOUTS\", StringComparison.OrdinalIgnoreCase) && page.EndsWith(".aspx", StringComparison.OrdinalIgnoreCase);
                 case "StopDebugger":
                     return _applicationObject.Debugger.CurrentMode != dbgDebugMode.dbgDesignMode;
+                case "MakeEntityClasses":
+                    ProjectItem entityFile = GetSelectedSpecialItem();
+                    string[] entityPath = entityFile == null ? new string[0] : Common.GetProjectItemPath(entityFile, true).Trim('\\').Split('\\');
+                    return GetSelectedFeatureFolder() != null || (entityPath.Length == 5 && entityFile.Name.EndsWith(".cs", StringComparison.OrdinalIgnoreCase)
+                        && string.Join("\\", entityPath, 0, 3).Equals(@"12\TEMPLATE\FEATURES", StringComparison.OrdinalIgnoreCase));
+                case "ImportSPDlls":
+                    return GetSelectedSpecialProject() != null;
                 default:
                     return false;
             }
@@ -218,6 +227,13 @@ namespace SPVisualDev
                         break;
                     case "StopDebugger":
                         m_debug_helper.StopDebugger();
+                        break;
+                    case "MakeEntityClasses":
+                        feature = GetSelectedFeatureFolder();
+                        Common.MakeEntityClasses(feature ?? GetSelectedSpecialItem(), feature == null);
+                        break;
+                    case "ImportSPDlls":
+                        SpecialSolution.GetSpecialProject(GetSelectedSpecialProject()).ImportSPDlls();
                         break;
                     default:
                         handled = false;
