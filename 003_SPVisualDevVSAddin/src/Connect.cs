@@ -57,6 +57,7 @@ namespace SPVisualDev
             AddCommand("UninstallFeature", "Uninstall feature", "Uninstall the feature from the farm.", "Folder");
             AddCommand("FeatureEditor", "Feature editor", "Edit the feature: its properties, elements and activation dependencies.", "Folder");
             AddCommand("RefreshFeatureFile", "Refresh Feature.xml", "Rewrite Feature.xml and the element manifests of the feature.", "Folder");
+            AddCommand("RefreshEventReceivers", "Refresh event receivers", "Build the project and write the feature's event receiver registrations from its assembly.", "Folder");
             AddCommand("Deploy", "Deploy", "Build the solution package and deploy it to the chosen web applications.", "Project", "Solution");
             AddCommand("IncludedAssemblies", "Included assemblies", "Choose the referenced assemblies that go with the project.", "Project");
             AddCommand("PushDown", "Push down", "Copy the files into the 12 hive.", "Project", "Folder", "Item");
@@ -108,6 +109,7 @@ namespace SPVisualDev
                 case "UninstallFeature":
                 case "FeatureEditor":
                 case "RefreshFeatureFile":
+                case "RefreshEventReceivers":
                     return GetSelectedFeatureFolder() != null;
                 case "IncludedAssemblies":
                 case "AttachDebugger":
@@ -183,6 +185,14 @@ namespace SPVisualDev
                     case "RefreshFeatureFile":
                         if (!Common.RefreshFeatureFile(GetSelectedFeatureFolder()))
                             throw new Exception("Feature.xml of '" + GetSelectedFeatureFolder().Name + "' could not be refreshed.");
+                        break;
+                    case "RefreshEventReceivers":
+                        feature = GetSelectedFeatureFolder();
+                        Common.BuildProject(feature.ContainingProject, true, false);
+                        FeatureManager manager = new FeatureManager(SpecialSolution.GetSpecialProject(feature.ContainingProject), feature);
+                        manager.ReadContent();
+                        manager.GenerateEventReceivers();
+                        manager.WriteContent(false);
                         break;
                     case "Deploy":
                         Deploy(GetSelectedSpecialProject());
