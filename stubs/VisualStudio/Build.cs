@@ -51,6 +51,12 @@ namespace VisualStudio
                 if (!relative.StartsWith("bin" + Path.DirectorySeparatorChar) && !relative.StartsWith("obj" + Path.DirectorySeparatorChar)) args += " " + Quote(file);
             }
 
+            // a project without code still builds its (empty) assembly, as Visual Studio does
+            if (!args.Contains(".cs\""))
+            {
+                File.WriteAllText(Path.ChangeExtension(output, ".empty.cs"), "");
+                args += " " + Quote(Path.ChangeExtension(output, ".empty.cs"));
+            }
             ProcessStartInfo start = new ProcessStartInfo("mcs", args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             using (Process compiler = Process.Start(start))
             {
