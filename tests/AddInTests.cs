@@ -62,13 +62,19 @@ namespace SPVisualDev.Tests
 
         public AddInTests()
         {
-            string top = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(top, "SPVisualDev.slnx"))) top = Path.GetDirectoryName(top.TrimEnd('/'));
-            CopyFolder(Path.Combine(top, "stubs/VisualStudio/sample"), m_solution);
+            CopySample(m_solution);
             m_host = new VsHost(m_solution);
         }
 
-        internal static void CopyFolder(string from, string to)
+        /// <summary>Copies the stand-in's sample solution to the folder.</summary>
+        internal static void CopySample(string to)
+        {
+            string top = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(top, "SPVisualDev.slnx"))) top = Path.GetDirectoryName(top.TrimEnd('/'));
+            CopyFolder(Path.Combine(top, "stubs/VisualStudio/sample"), to);
+        }
+
+        static void CopyFolder(string from, string to)
         {
             Directory.CreateDirectory(to);
             foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));

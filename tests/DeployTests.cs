@@ -29,9 +29,7 @@ namespace SPVisualDev.Tests
         public DeployTests(ServiceFixture fixture)
         {
             F = fixture;
-            string top = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(top, "SPVisualDev.slnx"))) top = Path.GetDirectoryName(top.TrimEnd('/'));
-            Run("cp", "-r \"" + Path.Combine(top, "stubs/VisualStudio/sample") + "\" \"" + m_solution + "\"");
+            AddInTests.CopySample(m_solution);
             P = Path.Combine(m_solution, "SPProject");
             Write("Receiver.cs", "namespace SPProject { public class Receiver { public Microsoft.SharePoint.SPSite Site; } }");
             Write("12/TEMPLATE/LAYOUTS/x/p.aspx", "<%@ Page %>");

@@ -26,9 +26,7 @@ namespace SPVisualDev.Tests
         public EntityClassTests(ServiceFixture service)
         {
             m_service = service;
-            string top = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(top, "SPVisualDev.slnx"))) top = Path.GetDirectoryName(top.TrimEnd('/'));
-            AddInTests.CopyFolder(Path.Combine(top, "stubs/VisualStudio/sample"), m_solution);
+            AddInTests.CopySample(m_solution);
             m_host = new VsHost(m_solution);
         }
 

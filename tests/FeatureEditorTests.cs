@@ -26,19 +26,10 @@ namespace SPVisualDev.Tests
 
         public FeatureEditorTests()
         {
-            string top = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(top, "SPVisualDev.slnx"))) top = Path.GetDirectoryName(top.TrimEnd('/'));
-            CopyFolder(Path.Combine(top, "stubs/VisualStudio/sample"), m_solution);
+            AddInTests.CopySample(m_solution);
             m_host = new VsHost(m_solution);
             m_host.NewItem("SPVisualDev Feature.zip", @"SPProject\12\TEMPLATE\FEATURES", "News");
             m_feature = Path.Combine(m_solution, "SPProject/12/TEMPLATE/FEATURES/News");
-        }
-
-        static void CopyFolder(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-            foreach (string dir in Directory.GetDirectories(from)) CopyFolder(dir, Path.Combine(to, Path.GetFileName(dir)));
         }
 
         public void Dispose()

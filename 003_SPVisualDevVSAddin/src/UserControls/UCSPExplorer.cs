@@ -175,13 +175,14 @@ namespace SPVisualDev.VSAddin.UserControls
                 string[] group = e.Node.Tag as string[];
                 IExplorerObjectContainer parent = (IExplorerObjectContainer)(group != null ? e.Node.Parent.Tag : e.Node.Tag);
                 List<IExplorerObjectContainer> children = null;
+                List<string> groups = null;
                 if (group != null)
                 {
                     children = m_service.GetChildren(parent, group[0]);
                 }
                 else
                 {
-                    List<string> groups = m_service.GetSubGroups(parent);
+                    groups = m_service.GetSubGroups(parent);
                     if (groups == null || groups.Count == 0)
                         children = m_service.GetChildren(parent, null);
                 }
@@ -195,7 +196,7 @@ namespace SPVisualDev.VSAddin.UserControls
                 }
                 else
                 {
-                    foreach (string name in m_service.GetSubGroups(parent))
+                    foreach (string name in groups)
                         if (ShowGroup(name)) AddNode(e.Node.Nodes, name, new string[] { name });
                 }
             }
