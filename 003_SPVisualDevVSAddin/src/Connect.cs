@@ -100,6 +100,11 @@ namespace SPVisualDev
             {
                 case "ArtifactConfig":
                 case "SharePointExplorer":
+                case "IncludedAssemblies":
+                case "AttachDebugger":
+                case "SelectDebugTarget":
+                case "AttachToService":
+                case "ImportSPDlls":
                     return GetSelectedSpecialProject() != null;
                 case "FeatureTargets":
                     return GetSelectedSpecialProject() != null || GetSelectedFeatureFolder() != null;
@@ -111,11 +116,6 @@ namespace SPVisualDev
                 case "RefreshFeatureFile":
                 case "RefreshEventReceivers":
                     return GetSelectedFeatureFolder() != null;
-                case "IncludedAssemblies":
-                case "AttachDebugger":
-                case "SelectDebugTarget":
-                case "AttachToService":
-                    return GetSelectedSpecialProject() != null;
                 case "Deploy":
                     return GetSelectedSpecialProject() != null || IsSolutionWithSpecialProjectSelected();
                 case "PushDown":
@@ -130,12 +130,8 @@ namespace SPVisualDev
                 case "StopDebugger":
                     return _applicationObject.Debugger.CurrentMode != dbgDebugMode.dbgDesignMode;
                 case "MakeEntityClasses":
-                    ProjectItem entityFile = GetSelectedSpecialItem();
-                    string[] entityPath = entityFile == null ? new string[0] : Common.GetProjectItemPath(entityFile, true).Trim('\\').Split('\\');
-                    return GetSelectedFeatureFolder() != null || (entityPath.Length == 5 && entityFile.Name.EndsWith(".cs", StringComparison.OrdinalIgnoreCase)
-                        && string.Join("\\", entityPath, 0, 3).Equals(@"12\TEMPLATE\FEATURES", StringComparison.OrdinalIgnoreCase));
-                case "ImportSPDlls":
-                    return GetSelectedSpecialProject() != null;
+                    string[] entityPath = GetSelectedPathInFeatures();
+                    return GetSelectedFeatureFolder() != null || (entityPath != null && entityPath.Length == 2 && entityPath[1].EndsWith(".cs", StringComparison.OrdinalIgnoreCase));
                 default:
                     return false;
             }
@@ -389,13 +385,20 @@ namespace SPVisualDev
             return false;
         }
 
+        /// <summary>The selected item's path below 12\TEMPLATE\FEATURES, split at '\'; null when it is not there.</summary>
+        private string[] GetSelectedPathInFeatures()
+        {
+            const string features = @"12\TEMPLATE\FEATURES\";
+            string path = GetSelected12HivePath();
+            return path != null && path.StartsWith(features, StringComparison.OrdinalIgnoreCase) ? path.Substring(features.Length).Split('\\') : null;
+        }
+
         /// <summary>The selected folder when it is a feature folder, 12\TEMPLATE\FEATURES\&lt;name&gt;, else null.</summary>
         private ProjectItem GetSelectedFeatureFolder()
         {
+            string[] path = GetSelectedPathInFeatures();
             ProjectItem item = GetSelectedSpecialItem();
-            if (item == null || item.Kind != Constants.vsProjectItemKindPhysicalFolder) return null;
-            string[] path = Common.GetProjectItemPath(item, true).Trim('\\').Split('\\');
-            return path.Length == 4 && string.Join("\\", path, 0, 3).Equals(@"12\TEMPLATE\FEATURES", StringComparison.OrdinalIgnoreCase) ? item : null;
+            return path != null && path.Length == 1 && item.Kind == Constants.vsProjectItemKindPhysicalFolder ? item : null;
         }
 
         /// <summary>Adds the command, unless it exists, to the SPVisualDev popup of each command bar.</summary>

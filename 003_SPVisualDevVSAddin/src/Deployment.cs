@@ -35,13 +35,8 @@ namespace SPVisualDev.VSAddin
         public static void InstallBuiltAssemblies(SpecialProject project)
         {
             string[] urls = (project.GetUserSettingsValue("DeployTargetWebApplications") ?? "").Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-            List<string> files = new List<string>();
-            files.Add(Common.GetTargetPath(project.Project));
-            foreach (DialogIncludedAssemblies.IncludeAssemblyStruct assembly in project.GetIncludedAssemblies())
-                if (assembly.IncludeWhenBuilding) files.Add(GetReferencePath(project.Project, assembly.Name));
-
             IMainService service = project.ServiceProxy;
-            foreach (string file in files)
+            foreach (string file in GetAssemblyFiles(project, a => a.IncludeWhenBuilding))
                 service.BinInstall(Path.GetFileName(file), UploadFile(service, file), AssemblyName.GetAssemblyName(file).FullName, IsGacBuild(project.Project), 0, urls);
             foreach (string url in urls) service.RecycleIISAppPools(url);
         }
@@ -77,11 +72,7 @@ namespace SPVisualDev.VSAddin
             }
 
             string target = IsGacBuild(p) ? "GlobalAssemblyCache" : "WebApplication";
-            List<string> assemblyFiles = new List<string>();
-            assemblyFiles.Add(Common.GetTargetPath(p));
-            foreach (DialogIncludedAssemblies.IncludeAssemblyStruct assembly in project.GetIncludedAssemblies())
-                if (assembly.IncludeInWSP) assemblyFiles.Add(GetReferencePath(p, assembly.Name));
-            foreach (string file in assemblyFiles)
+            foreach (string file in GetAssemblyFiles(project, a => a.IncludeInWSP))
             {
                 assemblies.Add(new XElement(ns + "Assembly", new XAttribute("Location", Path.GetFileName(file)), new XAttribute("DeploymentTarget", target)));
                 files[Path.GetFileName(file)] = file;
@@ -161,6 +152,16 @@ namespace SPVisualDev.VSAddin
             if (item.ProjectItems != null)
                 foreach (ProjectItem child in item.ProjectItems)
                     foreach (ProjectItem file in GetFiles(child)) yield return file;
+        }
+
+        /// <summary>The project's assembly and the referenced assemblies that are ticked as the test says.</summary>
+        private static List<string> GetAssemblyFiles(SpecialProject project, Predicate<DialogIncludedAssemblies.IncludeAssemblyStruct> ticked)
+        {
+            List<string> files = new List<string>();
+            files.Add(Common.GetTargetPath(project.Project));
+            foreach (DialogIncludedAssemblies.IncludeAssemblyStruct assembly in project.GetIncludedAssemblies())
+                if (ticked(assembly)) files.Add(GetReferencePath(project.Project, assembly.Name));
+            return files;
         }
 
         private static string GetReferencePath(Project project, string name)
