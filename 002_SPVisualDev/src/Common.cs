@@ -452,13 +452,13 @@ namespace SPVisualDev
 
             try
             {
-                // The current directory is the base here, unlike RefreshEventReceivers; Worker
-                // must resolve from it when loaded in the new domain.
+                // The current directory is the base here, unlike RefreshEventReceivers; Worker is
+                // loaded from the add-in's own file, as there.
                 domaininfo.ApplicationBase = Environment.CurrentDirectory;
                 domaininfo.ApplicationName = "SPVisualDev_appl_" + Guid.NewGuid().ToString("N");                
                 domain = AppDomain.CreateDomain( "SPVisualDev_appdomain_" + Guid.NewGuid().ToString("N") , null, domaininfo);
 
-                Worker worker = (Worker) domain.CreateInstanceAndUnwrap(Assembly.GetExecutingAssembly().GetName().FullName, "SPVisualDev.Worker");                
+                Worker worker = (Worker) domain.CreateInstanceFromAndUnwrap(Assembly.GetExecutingAssembly().Location, "SPVisualDev.Worker");                
                 string assemblyName = worker.GetTargetAssemblyName(Common.GetTargetPath(project));
 
                 return assemblyName;
