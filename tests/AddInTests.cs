@@ -31,11 +31,15 @@ namespace SPVisualDev.Tests
                         if (form.IsHandleCreated && form.Visible && m_seen.Add(form))
                         {
                             Titles.Add(form.Text);
-                            // a failed answer closes the dialog and fails the test when the driver ends
+                            // a failed answer ends every dialog and fails the test when the driver ends
                             form.BeginInvoke((Action)delegate
                             {
                                 try { answer(form); }
-                                catch (Exception e) { m_error = m_error ?? e; form.Close(); }
+                                catch (Exception e)
+                                {
+                                    m_error = m_error ?? e;
+                                    foreach (Form open in Application.OpenForms.Cast<Form>().Reverse().ToList()) open.Dispose();
+                                }
                             });
                         }
             }, null, 100, 100);

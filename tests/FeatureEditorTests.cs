@@ -42,24 +42,12 @@ namespace SPVisualDev.Tests
         void Exec(string command, params Action<Form>[] answers)
         {
             foreach (Action<Form> answer in answers) m_answers.Enqueue(answer);
-            Exception failure = null;
             using (new DialogDriver(form =>
             {
                 m_titles.Add(form.Text);
-                Action<Form> answer = m_answers.Count > 0 ? m_answers.Dequeue() : f => f.DialogResult = DialogResult.Cancel;
-                form.BeginInvoke((MethodInvoker)delegate
-                {
-                    try { answer(form); }
-                    catch (Exception ex)
-                    {
-                        // a failed answer ends every dialog, so the failure shows instead of a hang
-                        failure = failure ?? ex;
-                        foreach (Form open in Application.OpenForms.Cast<Form>().Reverse().ToList()) open.Dispose();
-                    }
-                });
+                (m_answers.Count > 0 ? m_answers.Dequeue() : f => f.DialogResult = DialogResult.Cancel)(form);
             }))
                 m_host.Exec(command, @"SPProject\12\TEMPLATE\FEATURES\News");
-            if (failure != null) throw new Exception("Answering a dialog failed.", failure);
             Assert.Empty(m_answers);
         }
 
