@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml.Linq;
@@ -74,12 +76,29 @@ namespace SPVisualDev.Tests
 
         static int Count(string text, string part) { return Regex.Matches(text, Regex.Escape(part)).Count; }
 
+        /// <summary>Builds SPProject as Visual Studio's Build command does, answering its dialogs; true when it built.</summary>
+        bool Build()
+        {
+            using (new DialogDriver(form => form.DialogResult = DialogResult.OK))
+            {
+                VsSolutionBuild build = m_host.Dte.Solution.SolutionBuild;
+                build.BuildProject(build.ActiveConfiguration.Name, ((VsProject)m_host.Find("SPProject")).UniqueName, true);
+                return build.LastBuildInfo == 0;
+            }
+        }
+
         [Fact]
         public void A12_MakeEntityClassesGeneratesTheClassesOnceAndRegistersSPDevExtensions()
         {
             AddFeature("News", "7E3A9C21-4B5D-4F60-8A71-92B3C4D5E6F8", "<Field ID=\"{C1D2E3F4-A5B6-4C7D-8E9F-0A1B2C3D4E5F}\" Name=\"Priority\" Type=\"Integer\" />"
                 + "<ContentType ID=\"0x0104\" Name=\"News Item\" /><ListInstance Title=\"News\" Url=\"Lists/News\" FeatureId=\"50B58AEB-72F9-47FB-8071-25CFD510AB60\" TemplateType=\"104\" />");
-            Compile(FilePath(@"SPProject\bin\SPProject.dll"), "namespace SPProject { public class Class1 { } }");
+            // signed with a key of its own, as event receivers require
+            using (RSACryptoServiceProvider key = new RSACryptoServiceProvider(1024))
+                File.WriteAllBytes(FilePath(@"SPProject\SPProject.snk"), key.ExportCspBlob(true));
+            VsProperties properties = ((VsProject)m_host.Find("SPProject")).Properties;
+            properties.Item("AssemblyOriginatorKeyFile").Value = "SPProject.snk";
+            properties.Item("SignAssembly").Value = true;
+            Assert.True(Build());
 
             Assert.Equal(new[] { "Prompt" }, MakeEntityClasses(Features + "News"));
             string code = File.ReadAllText(FilePath(Features + @"News\News.cs"));
@@ -93,13 +112,14 @@ namespace SPVisualDev.Tests
             Assert.Equal("SPDevExtensions", (string)project.Descendants().Single(e => e.Name.LocalName == "UserProperties").Attribute("SPVisualDev_IncludedAssemblies"));
             XElement feature = XElement.Load(FilePath(Features + @"News\Feature.xml"));
             Assert.Equal("SPDevExtensions.WSSTES.WSSFeatureReceiverBase", (string)feature.Attribute("ReceiverClass"));
-            Assert.Equal("SPProject, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null",
+            Assert.Equal(AssemblyName.GetAssemblyName(FilePath(@"SPProject\bin\SPProject.dll")).FullName,
                 (string)feature.Descendants().Single(e => (string)e.Attribute("Key") == "WSSTES_AssemblyToLoad").Attribute("Value"));
 
             string featureXml = File.ReadAllText(FilePath(Features + @"News\Feature.xml"));
             Assert.Empty(MakeEntityClasses(Features + @"News\News.cs"));
             Assert.Equal(code, File.ReadAllText(FilePath(Features + @"News\News.cs")));
             Assert.Equal(featureXml, File.ReadAllText(FilePath(Features + @"News\Feature.xml")));
+            Assert.True(Build());
         }
 
         [Fact]

@@ -1,7 +1,5 @@
 using System;
 using System.CodeDom.Compiler;
-using System.ComponentModel;
-using System.Drawing.Design;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -92,68 +90,6 @@ namespace SPVisualDev.Tests
                 Assert.Equal(Manifest, Refresh(Manifest, assembly)[1]);
                 Assert.Equal(new[] { "Error" }, driver.Titles);
             }
-        }
-    }
-}
-
-namespace SPVisualDev.Tests
-{
-    public partial class FeatureEditorTests
-    {
-        /// <summary>The grid entry of .NET's property grid, which the receiver class editor asks for its grid; Mono's has no OwnerGrid.</summary>
-        class GridContext : ITypeDescriptorContext
-        {
-            public PropertyGrid OwnerGrid { get; set; }
-            public object Instance { get; set; }
-            public PropertyDescriptor PropertyDescriptor { get; set; }
-            public IContainer Container { get { return null; } }
-            public void OnComponentChanged() { }
-            public bool OnComponentChanging() { return true; }
-            public object GetService(Type serviceType) { return null; }
-        }
-
-        [Fact]
-        public void A5_ReceiverClassesOfAListTemplateAreRegisteredAndFollowARename()
-        {
-            string receiver = Path.Combine(m_solution, "SPProject/NewsReceiver.cs");
-            File.WriteAllText(receiver, "using Microsoft.SharePoint;\nnamespace SPProject.Receivers\n{\n    public class NewsReceiver : SPItemEventReceiver\n    {\n"
-                + "        public override void ItemAdded(SPItemEventProperties properties) { }\n    }\n}\n");
-            Exec("FeatureEditor", editor =>
-            {
-                AddElement(editor, m_answers, @"List templates\Generic list", "Name", "NewsList", "OriginalType", "GenericList");
-                PropertyGrid grid = Control<PropertyGrid>(editor, "grdPageElements_Properties");
-                m_answers.Enqueue(Answer(DialogResult.OK));
-                m_answers.Enqueue(f => { Click(f, "btnNew"); f.DialogResult = DialogResult.OK; });
-                m_answers.Enqueue(Answer(DialogResult.OK));
-                // each build of the project ends in the service's install into the GAC, which stops at fusion.dll
-                m_answers.Enqueue(Answer(DialogResult.OK));
-                m_answers.Enqueue(f =>
-                {
-                    TreeView classes = Control<TreeView>(f, "ClassesTreeView");
-                    TreeNode ns = classes.Nodes[0].Nodes["SPProject"].Nodes["SPProject.Receivers"];
-                    ns.Expand();
-                    classes.SelectedNode = ns.Nodes["SPProject.Receivers.NewsReceiver"];
-                    Click(f, "btnAdd");
-                    Click(f, "btnCreate");
-                    f.DialogResult = DialogResult.OK;
-                });
-                m_answers.Enqueue(Answer(DialogResult.OK));
-                PropertyDescriptor property = TypeDescriptor.GetProperties(grid.SelectedObject)["EventReceiverClasses"];
-                UITypeEditor editorOfClasses = (UITypeEditor)property.GetEditor(typeof(UITypeEditor));
-                property.SetValue(grid.SelectedObject, editorOfClasses.EditValue(new GridContext { OwnerGrid = grid, Instance = grid.SelectedObject, PropertyDescriptor = property }, null, property.GetValue(grid.SelectedObject)));
-                Click(editor, "btnOK");
-            });
-            Assert.Equal(new[] { "News", "Add new element", "Prompt", "Select key file", "Prompt", "Error", "Event receiver classes", "Error" }, m_titles);
-            string category = ((string)Xml("Feature.xml").Attribute("Id")).Replace("-", "") + "_NEWSLIST";
-            Assert.Contains("[System.ComponentModel.Category(\"" + category + "\")]", File.ReadAllText(receiver));
-            Assert.Contains("[System.ComponentModel.Category(\"" + category + "\")]", File.ReadAllText(Path.Combine(m_feature, "CodeFiles/NewsList.cs")));
-            XElement registration = Xml("Elements.xml").Element(Sp + "Receivers").Element(Sp + "Receiver");
-            Assert.Equal("SPProject.Receivers.NewsReceiver", (string)registration.Element(Sp + "Class"));
-            Assert.DoesNotContain("PublicKeyToken=null", (string)registration.Element(Sp + "Assembly"));
-
-            File.WriteAllText(receiver, File.ReadAllText(receiver).Replace("NewsReceiver", "NewsAdded"));
-            Exec("RefreshEventReceivers", Answer(DialogResult.OK));
-            Assert.Equal(new[] { "SPProject.Receivers.NewsAdded" }, Xml("Elements.xml").Descendants(Sp + "Class").Select(c => c.Value));
         }
     }
 }

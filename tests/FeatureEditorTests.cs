@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing.Design;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -15,7 +17,7 @@ namespace SPVisualDev.Tests
     /// feature of a copy of the sample solution; in the service's collection for its farm and 12 hive.
     /// </summary>
     [Collection("service")]
-    public partial class FeatureEditorTests : IDisposable
+    public class FeatureEditorTests : IDisposable
     {
         static readonly XNamespace Sp = "http://schemas.microsoft.com/sharepoint/";
         readonly string m_solution = Path.Combine(Path.GetTempPath(), "spvd-fe-" + Guid.NewGuid().ToString("N"));
@@ -166,7 +168,64 @@ namespace SPVisualDev.Tests
             });
             Assert.Equal(new[] { "<ContentType> NewsItem", "<Field> NewsBody", "<ListTemplate> NewsList", "<Module> Module", "<Module> NewsPart" }, shown);
         }
-            /// <summary>Adds or sets an entry in the resource editor's open file, as typing in its grid does.</summary>
+
+        /// <summary>The grid entry of .NET's property grid, which the receiver class editor asks for its grid; Mono's has no OwnerGrid.</summary>
+        class GridContext : ITypeDescriptorContext
+        {
+            public PropertyGrid OwnerGrid { get; set; }
+            public object Instance { get; set; }
+            public PropertyDescriptor PropertyDescriptor { get; set; }
+            public IContainer Container { get { return null; } }
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() { return true; }
+            public object GetService(Type serviceType) { return null; }
+        }
+
+        [Fact]
+        public void A5_ReceiverClassesOfAListTemplateAreRegisteredAndFollowARename()
+        {
+            string receiver = Path.Combine(m_solution, "SPProject/NewsReceiver.cs");
+            File.WriteAllText(receiver, "using Microsoft.SharePoint;\nnamespace SPProject.Receivers\n{\n    public class NewsReceiver : SPItemEventReceiver\n    {\n"
+                + "        public override void ItemAdded(SPItemEventProperties properties) { }\n    }\n}\n");
+            Exec("FeatureEditor", editor =>
+            {
+                AddElement(editor, m_answers, @"List templates\Generic list", "Name", "NewsList", "OriginalType", "GenericList");
+                PropertyGrid grid = Control<PropertyGrid>(editor, "grdPageElements_Properties");
+                m_answers.Enqueue(Answer(DialogResult.OK));
+                m_answers.Enqueue(f => { Click(f, "btnNew"); f.DialogResult = DialogResult.OK; });
+                m_answers.Enqueue(Answer(DialogResult.OK));
+                // each build of the project ends in the service's install into the GAC, which stops at fusion.dll
+                m_answers.Enqueue(Answer(DialogResult.OK));
+                m_answers.Enqueue(f =>
+                {
+                    TreeView classes = Control<TreeView>(f, "ClassesTreeView");
+                    TreeNode ns = classes.Nodes[0].Nodes["SPProject"].Nodes["SPProject.Receivers"];
+                    ns.Expand();
+                    classes.SelectedNode = ns.Nodes["SPProject.Receivers.NewsReceiver"];
+                    Click(f, "btnAdd");
+                    Click(f, "btnCreate");
+                    f.DialogResult = DialogResult.OK;
+                });
+                m_answers.Enqueue(Answer(DialogResult.OK));
+                PropertyDescriptor property = TypeDescriptor.GetProperties(grid.SelectedObject)["EventReceiverClasses"];
+                UITypeEditor editorOfClasses = (UITypeEditor)property.GetEditor(typeof(UITypeEditor));
+                property.SetValue(grid.SelectedObject, editorOfClasses.EditValue(new GridContext { OwnerGrid = grid, Instance = grid.SelectedObject, PropertyDescriptor = property }, null, property.GetValue(grid.SelectedObject)));
+                Click(editor, "btnOK");
+            });
+            Assert.Equal(new[] { "News", "Add new element", "Prompt", "Select key file", "Prompt", "Error", "Event receiver classes", "Error" }, m_titles);
+            string category = ((string)Xml("Feature.xml").Attribute("Id")).Replace("-", "") + "_NEWSLIST";
+            Assert.Contains("[System.ComponentModel.Category(\"" + category + "\")]", File.ReadAllText(receiver));
+            Assert.Contains("[System.ComponentModel.Category(\"" + category + "\")]", File.ReadAllText(Path.Combine(m_feature, "CodeFiles/NewsList.cs")));
+            XElement registration = Xml("Elements.xml").Element(Sp + "Receivers").Element(Sp + "Receiver");
+            Assert.Equal("SPProject.Receivers.NewsReceiver", (string)registration.Element(Sp + "Class"));
+            Assert.DoesNotContain("PublicKeyToken=null", (string)registration.Element(Sp + "Assembly"));
+
+            File.WriteAllText(receiver, File.ReadAllText(receiver).Replace("NewsReceiver", "NewsAdded"));
+            Exec("RefreshEventReceivers", Answer(DialogResult.OK));
+            Assert.Equal(new[] { "SPProject.Receivers.NewsAdded" }, Xml("Elements.xml").Descendants(Sp + "Class").Select(c => c.Value));
+        }
+
+        /// <summary>Adds or sets an entry in the resource editor's open file, as typing in its grid does.</summary>
         static void SetEntry(Form editor, string name, string value)
         {
             System.Data.DataTable data = ((System.Xml.XmlDataDocument)Get(editor, "m_res_file_xml_doc")).DataSet.Tables["data"];
@@ -238,7 +297,8 @@ namespace SPVisualDev.Tests
         {
             return XElement.Load(resx).Elements("data").Single(d => (string)d.Attribute("name") == name).Element("value").Value;
         }
-            EnvDTE.ProjectItem FeatureFolder()
+
+        EnvDTE.ProjectItem FeatureFolder()
         {
             return Dispatch.Of<EnvDTE.ProjectItem>((VsProjectItem)m_host.Find(@"SPProject\12\TEMPLATE\FEATURES\News"));
         }
@@ -268,9 +328,9 @@ namespace SPVisualDev.Tests
             Assert.Equal("Site", again.FeatureScope);
             Assert.True(again.FeatureHidden);
 
-            again.RemoveElement(again.GetAllElements().First().ID, true);
-            Assert.Null(Xml("Elements.xml").Element(Sp + "ListTemplate"));
-            Assert.NotNull(Xml("Elements.xml").Element(Sp + "Module"));
+            again.AddElement(null, "<Module Name=\"N\"/>");
+            again.RemoveElement(again.GetAllElements().ElementAt(2).ID, true);
+            Assert.Equal(new[] { "ListTemplate", "ContentType", "ListInstance", "CustomAction" }, Xml("Elements.xml").Elements().Select(e => e.Name.LocalName));
         }
 
         [Fact]

@@ -102,6 +102,7 @@ namespace SPVisualDev.Tests
             Assert.Equal("ExList", properties.Type);
             Assert.Equal("Announcements", ((System.Collections.Generic.IDictionary<string, string>)properties.ObjectProperties)["Title"]);
         }
+
         [Fact]
         public void A9_UnreachableServiceShowsTheErrorAndKeepsTheTree()
         {
@@ -158,6 +159,7 @@ namespace SPVisualDev.Tests
             m_host.Exec("UninstallFeature", HelloWeb);
             Assert.DoesNotContain(m_service.Farm.Element("FeatureDefinitions").Elements(), d => (string)d.Attribute("Name") == "HelloWeb");
         }
+
         /// <summary>Adds a typed URL through "Add URL", as ChooseTargets does.</summary>
         static void AddUrl(Form form, string url)
         {

@@ -1,3 +1,6 @@
+// Stand-in for Visual Studio: its COM automation, through which the add-in reaches the IDE's objects
+// as EnvDTE interfaces. The other stand-in objects are plain classes; this hands each one out as the
+// interfaces that its [Automation] names.
 using System;
 using System.Collections;
 using System.Linq;

@@ -8,8 +8,9 @@ namespace SPVisualDev.VSAddin.Dialogs
 {
     /// <summary>
     /// Reads and writes a feature folder's Feature.xml and the element manifests it names. Elements
-    /// are added and removed in memory and written by WriteContent; RemoveElement with Commit writes
-    /// its manifest at once. The default code folder and namespace are kept in the project settings.
+    /// are added and removed in memory and written by WriteContent; RemoveElement with Commit removes
+    /// the element from its manifest on disk at once. The default code folder and namespace are kept
+    /// in the project settings.
     /// </summary>
     public class FeatureManager
     {
@@ -80,7 +81,7 @@ namespace SPVisualDev.VSAddin.Dialogs
 
             CommitChangesToFeatureXML(SkipCheckOut);
             foreach (KeyValuePair<string, XmlDocument> manifest in m_manifests)
-                WriteManifest(manifest.Key, SkipCheckOut);
+                WriteManifest(manifest.Key, manifest.Value, SkipCheckOut);
             foreach (ElementInfo element in m_elements) element.New = false;
 
             if (m_project != null)
@@ -103,9 +104,8 @@ namespace SPVisualDev.VSAddin.Dialogs
         }
 
         /// <summary>A manifest not yet on disk is created and added to the feature folder.</summary>
-        private void WriteManifest(string Location, bool SkipCheckOut)
+        private void WriteManifest(string Location, XmlDocument document, bool SkipCheckOut)
         {
-            XmlDocument document = m_manifests[Location];
             string path = Common.GetProjectItemPath(m_feature_folder) + "\\" + Location;
             if (!File.Exists(path))
             {
@@ -216,15 +216,27 @@ namespace SPVisualDev.VSAddin.Dialogs
             return info;
         }
 
-        /// <summary>Removes the element; with Commit its manifest is written at once.</summary>
+        /// <summary>
+        /// Removes the element; with Commit its manifest on disk is written at once without it. Elements
+        /// not yet saved stay out of the file until WriteContent.
+        /// </summary>
         public void RemoveElement(int ID, bool Commit)
         {
             ElementInfo info = m_elements.Find(delegate(ElementInfo e) { return e.ID == ID; });
             if (info == null) return;
+            // its place on disk: the saved elements of the manifest keep the order of their IDs
+            int index = m_elements.FindAll(delegate(ElementInfo e) { return !e.New && e.ID < ID && string.Equals(e.ElementFileName, info.ElementFileName, StringComparison.OrdinalIgnoreCase); }).Count;
             m_elements.Remove(info);
             info.XmlElementNode.ParentNode.RemoveChild(info.XmlElementNode);
-            if (Commit && File.Exists(Common.GetProjectItemPath(m_feature_folder) + "\\" + info.ElementFileName))
-                WriteManifest(info.ElementFileName, false);
+            string path = Common.GetProjectItemPath(m_feature_folder) + "\\" + info.ElementFileName;
+            if (Commit && !info.New && File.Exists(path))
+            {
+                XmlDocument manifest = new XmlDocument();
+                manifest.Load(path);
+                XmlNode node = manifest.DocumentElement.SelectNodes("*")[index];
+                node.ParentNode.RemoveChild(node);
+                WriteManifest(info.ElementFileName, manifest, false);
+            }
         }
 
         /// <summary>
