@@ -12,7 +12,7 @@ namespace SPVisualDev.VSAddin.Dialogs
     {
         public RadioButton rdoProjectFiles = new RadioButton();
         public RadioButton rdoClasses = new RadioButton();
-        private TreeView treeView = new TreeView();
+        private DialogSNKSelector.KeptSelectionTreeView treeView = new DialogSNKSelector.KeptSelectionTreeView();
         private Project m_project;
 
         public DialogCodeFileSelector(Project Project, string Filter)
@@ -75,18 +75,9 @@ namespace SPVisualDev.VSAddin.Dialogs
             }
         }
 
-        private ProjectItem m_selected_item;
-
-        /// <summary>The choice is kept on closing: Mono's tree view forgets its selection then.</summary>
-        protected override void OnFormClosing(FormClosingEventArgs e)
-        {
-            m_selected_item = SelectedItem;
-            base.OnFormClosing(e);
-        }
-
         public ProjectItem SelectedItem
         {
-            get { return treeView.SelectedNode == null ? m_selected_item : treeView.SelectedNode.Tag as ProjectItem; }
+            get { return treeView.SelectedNode == null ? null : treeView.SelectedNode.Tag as ProjectItem; }
         }
     }
 }
