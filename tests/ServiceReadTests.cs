@@ -38,6 +38,19 @@ namespace SPVisualDev.Tests
                 FaultException fault = Assert.ThrowsAny<FaultException>(() => C.GetServicePID());
                 Assert.Equal("Current user is not farm administrator.", fault.Message);
                 Assert.NotEmpty(C.GetServiceVersion());
+
+                // a refused caller deletes neither a package in the temp folder nor another's upload
+                string package = Path.Combine(Path.GetTempPath(), "theirs.wsp");
+                File.WriteAllText(package, "wsp");
+                string upload = C.UploadTempFile(new MemoryStream(new byte[] { 1 }));
+                DateTime now = DateTime.UtcNow;
+                Assert.ThrowsAny<FaultException>(() => C.DeployWSP("theirs.wsp", upload, new[] { "http://localhost" }, true));
+                Assert.ThrowsAny<FaultException>(() => C.PutFileIn12Hive(upload, new[] { now, now, now }, @"12\TEMPLATE\LAYOUTS\p.aspx", false, false));
+                Assert.ThrowsAny<FaultException>(() => C.BinInstall("theirs.wsp", upload, "Demo", false, 0, new[] { "http://localhost" }));
+                Assert.True(File.Exists(package));
+                Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), upload)));
+                File.Delete(package);
+                File.Delete(Path.Combine(Path.GetTempPath(), upload));
             }
             finally
             {

@@ -135,6 +135,16 @@ namespace SPVisualDev.Tests
             Assert.Contains("fusion.dll", Fault(() => C.BinInstall("Demo.dll", upload, "Demo, Version=1.0.0.0", true, 0, null)));
             Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), "Demo.dll")));
 
+            // a debug file goes beside its assembly, replacing the one of an earlier deploy; then its ACL is set
+            string pdb = Path.Combine(Path.GetDirectoryName(typeof(MainService).Assembly.Location), "Demo.pdb");
+            for (int i = 0; i < 2; i++)
+            {
+                upload = Upload("pdb " + i);
+                Assert.Equal(NotOnMono, Fault(() => C.BinInstall("Demo.pdb", upload, typeof(MainService).Assembly.FullName, true, 0, null)));
+            }
+            Assert.Equal("pdb 1", File.ReadAllText(pdb));
+            File.Delete(pdb);
+
             using (AppDomainCreator<Services.Worker> ADCW = new AppDomainCreator<Services.Worker>())
             {
                 string gac = ADCW.Worker.GetGacPathForAssembly(typeof(XElement).Assembly.FullName);

@@ -70,11 +70,14 @@ namespace SPVisualDev.Services
         /// <returns></returns>
         public object GetProperties(bool UseSPObjectModel)
         {
-            // Each call opens its own site and web and disposes both on leaving, so the returned
-            // SPField outlives the web it came from when UseSPObjectModel is true.
-            using (SPSite _Site = new SPSite(this.ParentUrl))
+            // Each call opens its own site and web. They are disposed on leaving, except when
+            // UseSPObjectModel is true: the returned SPField is handed over with its web and site
+            // open, and the caller disposes them.
+            SPSite _Site = new SPSite(this.ParentUrl);
+            using (UseSPObjectModel ? null : _Site)
             {
-                using (SPWeb _Web = _Site.OpenWeb())
+                SPWeb _Web = _Site.OpenWeb();
+                using (UseSPObjectModel ? null : _Web)
                 {
                     // The field is looked up again by its display title, so the node carries no
                     // reference to the live object, only the title and parent URL that were

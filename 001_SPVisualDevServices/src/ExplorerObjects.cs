@@ -259,9 +259,14 @@ namespace SPVisualDev.Services
             return children;
         }
 
+        /// <summary>
+        /// A live object is handed to the caller open, and the caller disposes it; only the site
+        /// read for the properties is disposed here.
+        /// </summary>
         public object GetProperties(bool UseSPObjectModel)
         {
-            using (SPSite site = new SPSite(this.Url))
+            SPSite site = new SPSite(this.Url);
+            using (UseSPObjectModel ? null : site)
             {
                 if (UseSPObjectModel)
                 {
@@ -410,11 +415,16 @@ namespace SPVisualDev.Services
             return children;
         }
 
+        /// <summary>
+        /// A live web is handed to the caller with its site open, and the caller disposes both.
+        /// </summary>
         public object GetProperties(bool UseSPObjectModel)
         {
-            using (SPSite site = new SPSite(this.Url))
+            SPSite site = new SPSite(this.Url);
+            using (UseSPObjectModel ? null : site)
             {
-                using (SPWeb web = site.OpenWeb())
+                SPWeb web = site.OpenWeb();
+                using (UseSPObjectModel ? null : web)
                 {
                     if (UseSPObjectModel)
                     {
@@ -556,11 +566,17 @@ namespace SPVisualDev.Services
             return children;
         }
 
+        /// <summary>
+        /// A live list is handed to the caller with its web and site open, and the caller disposes
+        /// them.
+        /// </summary>
         public object GetProperties(bool UseSPObjectModel)
         {
-            using (SPSite site = new SPSite(this.Url))
+            SPSite site = new SPSite(this.Url);
+            using (UseSPObjectModel ? null : site)
             {
-                using (SPWeb web = site.OpenWeb())
+                SPWeb web = site.OpenWeb();
+                using (UseSPObjectModel ? null : web)
                 {
                     SPList list = web.GetList(this.Url);
                     if (UseSPObjectModel)
@@ -598,9 +614,9 @@ namespace SPVisualDev.Services
                 feature.Url = collection.Web.Site.MakeFullUrl(list.RootFolder.ServerRelativeUrl);
                 feature.BrowseToURLs = new Dictionary<string, Uri>();
                 feature.BrowseToURLs.Add("Browse to", new Uri(feature.Url));
-                // The list ID is URL-encoded for the List query parameter of the list settings
-                // page.
-                feature.BrowseToURLs.Add("Settings", new Uri(feature.Url + "/_layouts/listedit.aspx?List=" + SPEncode.UrlEncode(list.ID.ToString())));
+                // The list settings page lies under the list's web; the list ID is URL-encoded
+                // for its List query parameter.
+                feature.BrowseToURLs.Add("Settings", new Uri(collection.Web.Url + "/_layouts/listedit.aspx?List=" + SPEncode.UrlEncode(list.ID.ToString())));
                 children.Add(feature);
             }
             return children;
@@ -723,11 +739,17 @@ namespace SPVisualDev.Services
             return children;
         }
 
+        /// <summary>
+        /// A live content type is handed to the caller with its web and site open, and the caller
+        /// disposes them.
+        /// </summary>
         public object GetProperties(bool UseSPObjectModel)
         {
-            using (SPSite site = new SPSite(this.ParentUrl))
+            SPSite site = new SPSite(this.ParentUrl);
+            using (UseSPObjectModel ? null : site)
             {
-                using (SPWeb web = site.OpenWeb())
+                SPWeb web = site.OpenWeb();
+                using (UseSPObjectModel ? null : web)
                 {
                     SPContentType contentType;
 

@@ -164,11 +164,11 @@ namespace SPVisualDev.Services
                 // outside the temp folder, so "..\\x.wsp" is rejected before any file is touched.
                 string TempWSPPath = CombineWithinFolder(TempDirPath, TempWSPFileName);
                 string WSPPath = CombineWithinFolder(TempDirPath, WSPFileName);
+                // The rights check comes before the try, so a refused caller deletes no file.
+                CheckIfFarmAdminPerm();
 
                 try
                 {
-                    CheckIfFarmAdminPerm();
-
                     //copy to environment
                     if (System.IO.File.Exists(WSPPath))
                         System.IO.File.Delete(WSPPath);
@@ -322,11 +322,10 @@ namespace SPVisualDev.Services
                 string TempDirPath = System.IO.Path.GetTempPath();
                 string TempBinPath = CombineWithinFolder(TempDirPath, TempBinFileName);
                 string BinPath = CombineWithinFolder(TempDirPath, BinFileName);
+                CheckIfFarmAdminPerm();
 
                 try
                 {
-                    CheckIfFarmAdminPerm();
-
                     //copy to environment
                     // Operation 0 means install and any other value means remove. Only an install
                     // needs the uploaded file, which is moved, not copied, from its temp name to
@@ -357,6 +356,7 @@ namespace SPVisualDev.Services
                                     if (GACPath == null) throw new Exception(ADCW.Worker.LastErrorMsg);
                                     GACPath = GACPath.Replace(@"file:\", "");
                                 }
+                                if (System.IO.File.Exists(GACPath + "\\" + BinFileName)) System.IO.File.Delete(GACPath + "\\" + BinFileName);
                                 System.IO.File.Move(BinPath, GACPath + "\\" + BinFileName);
 
                                 FileInfo F_Info = new FileInfo(GACPath + "\\" + BinFileName);
@@ -671,12 +671,12 @@ namespace SPVisualDev.Services
                 //get temporary path
                 string TempDirPath = System.IO.Path.GetTempPath();
                 // TempFileName must be a name returned by UploadTempFile, resolved inside the temp
-                // folder. It is deleted in the finally block whether or not it was copied.
+                // folder. Once the caller has passed the rights check, it is deleted in the finally
+                // block whether or not it was copied.
                 string TempBinPath = CombineWithinFolder(TempDirPath, TempFileName);
+                CheckIfFarmAdminPerm();
                 try
                 {
-                    CheckIfFarmAdminPerm();
-
                     // TimeInfo must hold three UTC values in this order: creation, last write,
                     // last access. Fewer than three throws an index error.
                     string TargetPath = PushDown.GetProjectItem12HivePath(ProjectRelativePath);
@@ -804,9 +804,12 @@ namespace SPVisualDev.Services
                 p.StartInfo.CreateNoWindow = true;
 
                 p.Start();
-                // Only standard output is read. Output is read to its end before the exit code is
-                // checked.
+                // Only standard output is kept; standard error is drained in the background so that
+                // the child never blocks on it. Output is read to its end and the child awaited
+                // before the exit code is checked.
+                p.BeginErrorReadLine();
                 output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
 
                 if (p.ExitCode != 0)
                 {
