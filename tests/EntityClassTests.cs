@@ -136,9 +136,10 @@ namespace SPVisualDev.Tests
         }
 
         /// <summary>
-        /// Each kind of element gets its class: fields by type, the content type, list instance and list
-        /// template with the fields of their deployed definitions (a field class already built into the
-        /// project is derived from); a rerun finds the classes by their attributes, whatever their name.
+        /// Each kind of element gets its class: fields by type, the content type, list instance (named by
+        /// its URL without spaces) and list template with the fields of their deployed definitions (a field
+        /// class already built into the project is derived from); a rerun finds the classes by their
+        /// attributes, whatever their name.
         /// </summary>
         [Fact]
         public void EntityClassesOfEachKindFromTheFarmsDefinitions()
@@ -146,7 +147,7 @@ namespace SPVisualDev.Tests
             AddFeature("Lists", "50B58AEB-72F9-47FB-8071-25CFD510AB60", "<Field ID=\"{C1D2E3F4-A5B6-4C7D-8E9F-0A1B2C3D4E5F}\" Name=\"Priority\" Type=\"Integer\" />"
                 + "<Field ID=\"{D2E3F4A5-B6C7-4D8E-9F0A-1B2C3D4E5F60}\" Name=\"Reviewed\" Type=\"Boolean\" /><Field ID=\"{E3F4A5B6-C7D8-4E9F-8A1B-2C3D4E5F6071}\" Name=\"Rating\" Type=\"Number\" />"
                 + "<Field ID=\"{F4A5B6C7-D8E9-4F0A-9B2C-3D4E5F607182}\" Name=\"Due\" Type=\"DateTime\" /><Field ID=\"{A5B6C7D8-E9F0-4A1B-8C3D-4E5F60718293}\" Name=\"Place\" Type=\"Location\" />"
-                + "<ContentType ID=\"0x0104\" Name=\"$Resources:News Item\" /><ListInstance Title=\"News\" Url=\"Lists/News\" FeatureId=\"50B58AEB-72F9-47FB-8071-25CFD510AB60\" TemplateType=\"104\" />"
+                + "<ContentType ID=\"0x0104\" Name=\"$Resources:News Item\" /><ListInstance Title=\"News\" Url=\"Lists/Team News\" FeatureId=\"50B58AEB-72F9-47FB-8071-25CFD510AB60\" TemplateType=\"104\" />"
                 + "<ListTemplate Name=\"Announce\" Type=\"104\" />");
             string bodyField = "namespace SPProject { [SPDevExtensions.WSSTES.WSSFieldAttributes(ID = \"0b2495bb-9075-4d08-a007-259454112661\")] "
                 + "public class BodyField : SPDevExtensions.WSSTES.WSSField<BodyField, string> { } }";
@@ -159,7 +160,7 @@ namespace SPVisualDev.Tests
                 Assert.Contains("public class " + field.Split(',')[0] + " : WSSField<" + field + ">", code);
             Assert.Equal(8, Count(code, "[WSSFeatureAssociation(ID = \"50b58aeb-72f9-47fb-8071-25cfd510ab60\")]"));
             Assert.Contains("[WSSContentTypeAttributes(ID = \"0x0104\")]\n    public class NewsItem : WSSContentType<NewsItem>", code.Replace("\r", ""));
-            Assert.Contains("[WSSListInstanceAttributes(WebRelURL = \"Lists/News\")]\n    public class News : WSSListInstance<News>", code.Replace("\r", ""));
+            Assert.Contains("[WSSListInstanceAttributes(WebRelURL = \"Lists/Team News\")]\n    public class TeamNews : WSSListInstance<TeamNews>", code.Replace("\r", ""));
             Assert.Contains("[WSSListTemplateAttributes(InternalName = \"Announce\")]\n    public class Announce : WSSListTemplate<Announce>", code.Replace("\r", ""));
             // Announcement's Body and Expires and its parent Item's Title, in the content type and both lists
             Assert.Equal(3, Count(code, "public FieldValuesStruct FieldValues = new FieldValuesStruct();"));

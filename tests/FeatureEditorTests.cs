@@ -336,26 +336,59 @@ namespace SPVisualDev.Tests
         [Fact]
         public void ResourceStringResolvesPerCultureFileAndCultureOnlyFiles()
         {
+            Type container = typeof(SPVisualDev.Connect).Assembly.GetType("SPVisualDev.VSAddin.ResourceStringContainer");
+            Func<string, string, string, string> value = (raw, defaultFile, culture) =>
+                (string)container.GetMethod("GetValue").Invoke(Activator.CreateInstance(container, raw, defaultFile, FeatureFolder()), new object[] { culture });
+            // a project without 12\Resources reads a shared file from the 12 hive
+            Assert.Equal("Title", value("$Resources:core,core_title;", "", ""));
+
             Directory.CreateDirectory(Path.Combine(m_feature, "Resources"));
             Directory.CreateDirectory(Path.Combine(m_solution, "SPProject/12/Resources"));
             WriteResx(Path.Combine(m_feature, "Resources/Resources.resx"), "Title", "News");
             WriteResx(Path.Combine(m_feature, "Resources/Resources.de-DE.resx"), "Title", "Nachrichten");
             WriteResx(Path.Combine(m_solution, "SPProject/12/Resources/Shared.de-DE.resx"), "Title", "Gemeinsam");
-            Type container = typeof(SPVisualDev.Connect).Assembly.GetType("SPVisualDev.VSAddin.ResourceStringContainer");
-            Func<string, string, string, string> value = (raw, defaultFile, culture) =>
-                (string)container.GetMethod("GetValue").Invoke(Activator.CreateInstance(container, raw, defaultFile, FeatureFolder()), new object[] { culture });
 
             Assert.Equal("News", value("$Resources:_Res,Title;", "", ""));
             Assert.Equal("Nachrichten", value("$Resources:Title;", "_Res", "de-DE"));
             Assert.Null(value("$Resources:Title;", "_Res", "fr-FR"));
             Assert.Equal("Gemeinsam", value("$Resources:Shared,Title;", "", "de-DE"));
             Assert.Equal("plain", value("plain", "_Res", "de-DE"));
+
+            // the cultures of a file whose name holds a dot; a sibling whose rest names no culture is none
+            foreach (string file in new[] { "My.Shared.resx", "My.Shared.de-DE.resx", "My.Shared.old.resx" })
+                WriteResx(Path.Combine(m_solution, "SPProject/12/Resources", file), "Title", file);
+            MethodInfo cultures = typeof(SPVisualDev.Connect).Assembly.GetType("SPVisualDev.ResourceHelper").GetMethod("GetAllAvailableCultures", BindingFlags.NonPublic | BindingFlags.Static);
+            Assert.Equal(new[] { "", "de-DE" }, ((System.Collections.IEnumerable)cultures.Invoke(null, new object[] { "$Resources:My.Shared,Title;", "", FeatureFolder() }))
+                .Cast<object>().Select(c => ((System.Globalization.CultureInfo)c.GetType().GetField("Culture").GetValue(c)).Name).OrderBy(n => n));
+
+            // a culture file that exists, of the feature or of 12\Resources, is not added again
+            MethodInfo add = typeof(SPVisualDev.Connect).Assembly.GetType("SPVisualDev.Common").GetMethod("AddNewCulture");
+            foreach (EnvDTE.ProjectItem feature in new[] { FeatureFolder(), null })
+                Assert.Contains("exists already", Assert.Throws<TargetInvocationException>(() =>
+                    add.Invoke(null, new object[] { feature == null ? "Shared" : "Resources", "de-DE", FeatureFolder().ContainingProject, feature })).InnerException.Message);
+            Assert.Equal("Gemeinsam", Value(Path.Combine(m_solution, "SPProject/12/Resources/Shared.de-DE.resx"), "Title"));
         }
 
         static void WriteResx(string path, string name, string value)
         {
             using (System.Resources.ResXResourceWriter writer = new System.Resources.ResXResourceWriter(path))
                 writer.AddResource(name, value);
+        }
+
+        [Fact]
+        public void EditorStaysOpenWhenTheFolderOfANewListTemplateExists()
+        {
+            Directory.CreateDirectory(Path.Combine(m_feature, "One"));
+            Exec("FeatureEditor", editor =>
+            {
+                AddElement(editor, m_answers, @"List templates\Generic list", "Name", "One", "OriginalType", "GenericList");
+                m_answers.Enqueue(Answer(DialogResult.OK));
+                Click(editor, "btnOK");
+                Set(Elements(editor).Items.Cast<object>().Last(), "Name", "Two");
+                Click(editor, "btnOK");
+            });
+            Assert.Equal("Two", (string)Xml("Elements.xml").Element(Sp + "ListTemplate").Attribute("Name"));
+            Assert.True(Directory.Exists(Path.Combine(m_feature, "Two")));
         }
 
         [Fact]

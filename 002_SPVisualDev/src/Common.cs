@@ -548,7 +548,9 @@ namespace SPVisualDev
                 domain = AppDomain.CreateDomain("SPVisualDev_appdomain_" + Guid.NewGuid().ToString("N"), null, domaininfo);
                 Worker worker = (Worker)domain.CreateInstanceFromAndUnwrap(Assembly.GetExecutingAssembly().Location, "SPVisualDev.Worker");
 
-                FieldsInAssembly = worker.GetWSSFieldsInAssembly(GetTargetPath(project_item.ContainingProject), false);
+                // Nested FieldDefinitions classes repeat the IDs of the field classes, so they are
+                // left out.
+                FieldsInAssembly = worker.GetWSSFieldsInAssembly(GetTargetPath(project_item.ContainingProject), true);
 
                 if (!string.IsNullOrEmpty(xdoc.DocumentElement.GetAttribute("ReceiverAssembly")))
                 {
@@ -780,12 +782,12 @@ namespace SPVisualDev
             if (RelativeToProject)
             {
                 string oPath = Item.ContainingProject.Properties.Item("LocalPath").Value.ToString();
-                // If LocalPath has no trailing backslash, the cut keeps one extra character, so
-                // both branches return a path that starts with a backslash.
+                // If LocalPath has no trailing backslash, the cut skips one more character, so
+                // both branches return the path below the project folder, such as "12\TEMPLATE".
                 if (oPath.EndsWith(@"\"))
                     Path = Path.Substring(oPath.Length);
                 else
-                    Path = Path.Substring(oPath.Length - 1);
+                    Path = Path.Substring(oPath.Length + 1);
             }
             return Path.EndsWith(@"\") ? Path.Substring(0, Path.Length - 1) : Path;
         }
@@ -952,8 +954,9 @@ namespace SPVisualDev
                 }
 
                 // A missing value throws NullReferenceException here, which
-                // bThrowExceptionIfNotExists turns into null or a rethrow.
-                retVal = hklm.GetValue(key).ToString();
+                // bThrowExceptionIfNotExists turns into null or a rethrow. The key is closed
+                // either way.
+                using (hklm) retVal = hklm.GetValue(key).ToString();
             }
             catch
             {
@@ -1179,6 +1182,8 @@ namespace SPVisualDev
             if (isNormalFlow)
             {
                 TargetItem = Common.CreateProjectItemPath(project, @"12\TEMPLATE\Features\" + FeatureNode.Name + "\\Resources");
+                // Item throws ArgumentException for a missing file, which lets the add go on; the
+                // abort for an existing file is passed on to the caller.
                 try
                 {
                     ProjectItem ExistingFile = TargetItem.ProjectItems.Item(ResourceFileName);
@@ -1187,7 +1192,7 @@ namespace SPVisualDev
                         throw new Exception("A resource file with the same name exists already. Operation aborted.");
                     }
                 }
-                catch { }
+                catch (ArgumentException) { }
             }
             else
             {
@@ -1200,7 +1205,7 @@ namespace SPVisualDev
                         throw new Exception("A resource file with the same name exists already. Operation aborted.");
                     }
                 }
-                catch { }
+                catch (ArgumentException) { }
             }
 
             if (TargetItem != null)

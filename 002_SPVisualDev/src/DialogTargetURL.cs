@@ -85,8 +85,8 @@ namespace SPVisualDev
             // it twice.
             if (m_recent_urls.Contains(targetUrl))
                 m_recent_urls.Remove(targetUrl);
-            if (m_recent_urls.Count > C_MAX_RECENT_URLS)
-                m_recent_urls.RemoveAt(C_MAX_RECENT_URLS);
+            if (m_recent_urls.Count >= C_MAX_RECENT_URLS)
+                m_recent_urls.RemoveAt(C_MAX_RECENT_URLS - 1);
             m_recent_urls.Insert(0, targetUrl);
 
             // Rebuilt from the list so the dropdown matches the new order.

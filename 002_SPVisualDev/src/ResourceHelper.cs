@@ -137,18 +137,19 @@ namespace SPVisualDev
                     }
                 }
                 catch { }
-
-                //if the resource is not in the project, fall back to the SharePoint install folder
-                if (result.ProjectItem == null)
-                {
-                    string path = Common.GetSharePointInstallPath() + "\\Resources\\" + fileName;
-                    if (File.Exists(path)) result.Path = path;
-                }
-
-                // A project item, when found, takes precedence and sets Path from the project.
-                if (result.ProjectItem != null)
-                    result.Path = Common.GetProjectItemPath(result.ProjectItem);
             }
+
+            //if the resource is not in the project, fall back to the SharePoint install folder
+            // (also when the project has no resource folder)
+            if (result.ProjectItem == null)
+            {
+                string path = Common.GetSharePointInstallPath() + "\\Resources\\" + fileName;
+                if (File.Exists(path)) result.Path = path;
+            }
+
+            // A project item, when found, takes precedence and sets Path from the project.
+            if (result.ProjectItem != null)
+                result.Path = Common.GetProjectItemPath(result.ProjectItem);
 
             result.IsFeatureLocal = bFeatureLocal;
 
@@ -192,9 +193,11 @@ namespace SPVisualDev
                     {
                         cfi = new CultureFileInfo();
                         cfi.Path = s;
-                        // The segment after the first '.' is the culture name, so
-                        // "core.de-DE.resx" gives "de-DE".
-                        cfi.Culture = new CultureInfo(fileName.Split(new char[] { '.' })[1]);
+                        // The rest of the name after the base name and its '.' is the culture
+                        // name, so "core.de-DE.resx" gives "de-DE"; a sibling whose rest is no
+                        // culture, such as "core.old.resx", is not a culture file.
+                        try { cfi.Culture = new CultureInfo(n.Substring(file.Length + 1)); }
+                        catch (CultureNotFoundException) { continue; }
                         if (ri.ProjectItem != null)
                         {
                             try

@@ -395,8 +395,9 @@ namespace SPVisualDev
                 }
 
                 // An exception thrown during saving is shown by the catch below and does not set
-                // e.Cancel.
-                SaveFeatureChanges();
+                // e.Cancel. A save stopped by its own prompts keeps the dialog open.
+                if (!SaveFeatureChanges())
+                    e.Cancel = true;
 
             }
             catch (Exception ee)
@@ -534,7 +535,7 @@ namespace SPVisualDev
             }
         }
 
-        private void SaveFeatureChanges()
+        private bool SaveFeatureChanges()
         {
             string value = Common.GetUserSettingsKey(m_feature_folder.ContainingProject, "SkipFilesPushDown");
 
@@ -566,10 +567,10 @@ namespace SPVisualDev
                         case "ListTemplate":
                             PropSheetListTemplate list_template = item as PropSheetListTemplate;
                             // A false result returns here, before the feature properties and
-                            // WriteContent below.
+                            // WriteContent below, and the dialog stays open.
                             bool ok = AddListTemplateFiles(list_template, list_template.OriginalType.ToString());
                             if (!ok)
-                                return;
+                                return false;
                             break;
                         case "ContentType":
                             PropSheetContentType content_type = item as PropSheetContentType;
@@ -779,6 +780,7 @@ namespace SPVisualDev
             }
             // All feature manager state is written once, at the end, after file generation.
             m_feature_manager.WriteContent(false);
+            return true;
         }
 
         private void lstPageElements_ContainingElements_SelectedIndexChanged(object sender, EventArgs e)
@@ -1308,8 +1310,13 @@ namespace SPVisualDev
             if (Common.GetProjectGlobalConfigKey(m_feature_folder.ContainingProject, "WPCodeInFeatureFolder") == "True")
                 element_folder2 = element_folder;
             else
-                element_folder2 = Common.CreateProjectItemPath(element_folder.ContainingProject,
-                    Common.GetProjectGlobalConfigKey(element_folder.ContainingProject, "WebPartsNSsuffix").Replace(".", "\\") + "\\" + folder_name);
+            {
+                // Without a suffix the folder follows the default namespace.
+                string wp_nssuffix = Common.GetProjectGlobalConfigKey(element_folder.ContainingProject, "WebPartsNSsuffix");
+                if (string.IsNullOrEmpty(wp_nssuffix))
+                    wp_nssuffix = "UI.Webparts";
+                element_folder2 = Common.CreateProjectItemPath(element_folder.ContainingProject, wp_nssuffix.Replace(".", "\\") + "\\" + folder_name);
+            }
 
                 try
                 {
@@ -1415,7 +1422,7 @@ namespace SPVisualDev
 
                 foreach (ElementInfo item in m_feature_manager.GetAllElements())
                 {
-                    if (item.ElementFileName == "ListTemplate")
+                    if (item.ElementName == "ListTemplate")
                     {
                         string i = item.XmlElementNode.GetAttribute("Type");
                         if (!string.IsNullOrEmpty(i))

@@ -10,6 +10,7 @@ using System.IO;
 using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint;
 using System.Globalization;
+using System.Linq;
 
 namespace SPVisualDev
 {
@@ -55,9 +56,9 @@ namespace SPVisualDev
                 cdNameSpace = CodeFile.AddNamespace(Namespace, null);
             if (isNewFile)
             {
-                // Clears the namespace of a new file before generating. The collection is modified
-                // while it is being enumerated.
-                foreach (CodeElement element in cdNameSpace.Children)
+                // Clears the namespace of a new file before generating. The children are listed
+                // first, since the collection is modified while they are removed.
+                foreach (CodeElement element in cdNameSpace.Children.Cast<CodeElement>().ToList())
                     cdNameSpace.Remove(element);
             }
 
@@ -153,12 +154,11 @@ namespace SPVisualDev
                     string templateId = GetElementDefinitionAttribute(attribs, "TemplateType");
                     // parse out the class name from the URL.
                     string labelOrFormulaOrURL = listUrl.Replace(" ", "");
-                    // The class name is the last URL segment. The space-stripped value from the
-                    // line above is overwritten on both branches.
+                    // The class name is the last URL segment, without its spaces.
                     if (listUrl.LastIndexOf("/") == -1)
-                        labelOrFormulaOrURL = listUrl;
+                        labelOrFormulaOrURL = listUrl.Replace(" ", "");
                     else
-                        labelOrFormulaOrURL = listUrl.Substring(listUrl.LastIndexOf("/") + 1);
+                        labelOrFormulaOrURL = listUrl.Substring(listUrl.LastIndexOf("/") + 1).Replace(" ", "");
                     CodeClass cdListPropertiesClass = AddListInstanceClass(cdNameSpace as CodeElement, new Guid(FeatureId), listUrl, labelOrFormulaOrURL, "WSSListInstance<" + labelOrFormulaOrURL + ">");
 
                     this.ProcessListSchemaXML(cdListPropertiesClass, GetElementDefinitionAttribute(attribs, "FeatureId"), templateId);
@@ -508,6 +508,8 @@ namespace SPVisualDev
             // indexer is given the feature ID from the ListInstance, or from the template's own
             // feature.
             SPFeatureDefinition listFeatureDefinition = SPFarm.Local.FeatureDefinitions[new Guid(FeatureId)];
+            if (listFeatureDefinition == null)
+                throw new Exception("Feature '" + FeatureId + "' of list type '" + ListType + "' is not installed on the local farm.");
 
             foreach (SPElementDefinition element in listFeatureDefinition.GetElementDefinitions(CultureInfo.InvariantCulture))
             {

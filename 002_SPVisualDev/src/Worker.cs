@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Xml;
 using System.Collections;
+using System.Linq;
 
 
 namespace SPVisualDev
@@ -108,7 +109,7 @@ namespace SPVisualDev
 
             for (int i = 0; i < AssembleyTypes.Length; i++)
             {
-                if (!IgnoreNestedTypes)
+                if (IgnoreNestedTypes)
                 {
                     if (AssembleyTypes[i].IsNested)
                         continue;
@@ -250,7 +251,7 @@ namespace SPVisualDev
                             // For a list named "Tasks" the expected category is the feature id as
                             // 32 hex digits without hyphens, then "_TASKS", all upper case.
                             string _listname_category_name = new System.Guid(FeatureId).ToString("N").ToUpper() + "_" + Common.GetXmlAttribute(_target_event_receiver as XmlElement, "Name").ToUpper();
-                            if (cad.ConstructorArguments[0].Value.ToString().ToUpper() == _listname_category_name.ToUpper())
+                            if (cad.ConstructorArguments.Count > 0 && cad.ConstructorArguments[0].Value.ToString().ToUpper() == _listname_category_name.ToUpper())
                             {
                                 _has_lisid_category_attribute = true;
                                 break;
@@ -286,10 +287,11 @@ namespace SPVisualDev
                         // Earlier entries for this class and assembly are removed before
                         // re-adding, so repeated runs do not duplicate them. The match uses the
                         // assembly's full name, so entries written for another version or key
-                        // remain.
+                        // remain. The matches are listed before any is removed, since removing
+                        // ends the enumeration of a lazy XPath result.
                         XmlNodeList _target_xml_nodes = manifest_xml.DocumentElement.SelectNodes("ns:Receivers[@ListTemplateId='" + _target_event_receiver.Attributes["Type"].Value + "']/ns:Receiver[ns:Class='" + type.FullName + "' and ns:Assembly='" + CompiledAssembly.FullName + "']",nsmngr);
 
-                        foreach (XmlNode _target_xml_node in _target_xml_nodes)
+                        foreach (XmlNode _target_xml_node in _target_xml_nodes.Cast<XmlNode>().ToList())
                         {
                             _target_xml_node.ParentNode.RemoveChild(_target_xml_node);
                         }
@@ -299,7 +301,7 @@ namespace SPVisualDev
 
                         XmlNodeList _target_xml_nodes = _target_event_receiver.SelectNodes("ns:XmlDocuments/ns:XmlDocument/spe:Receivers/spe:Receiver[spe:Class='" + type.FullName + "' and spe:Assembly='" + CompiledAssembly.FullName + "']", nsmngr);
 
-                        foreach (XmlNode _target_xml_node in _target_xml_nodes)
+                        foreach (XmlNode _target_xml_node in _target_xml_nodes.Cast<XmlNode>().ToList())
                         {
                             _target_xml_node.ParentNode.RemoveChild(_target_xml_node);
                         }
@@ -413,8 +415,8 @@ namespace SPVisualDev
 
             }
 
-            // Cleanup empty <Receivers> nodes
-            foreach ( XmlNode node in manifest_xml.SelectNodes("ns:Elements/ns:Receivers",nsmngr) )
+            // Cleanup empty <Receivers> nodes, listed before any is removed
+            foreach ( XmlNode node in manifest_xml.SelectNodes("ns:Elements/ns:Receivers",nsmngr).Cast<XmlNode>().ToList() )
                 if ( node.ChildNodes.Count == 0 )
                     node.ParentNode.RemoveChild(node);
 

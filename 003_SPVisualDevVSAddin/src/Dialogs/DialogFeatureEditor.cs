@@ -465,8 +465,8 @@ namespace SPVisualDev.VSAddin.Dialogs
         /// <summary>
         /// Leaving without OK (Cancel button, close box or Escape) asks for confirmation first.
         /// Answering Cancel to that keeps the dialog open. With OK, a blocking validation error
-        /// also keeps it open. An exception from SaveFeatureChanges is only shown and does not
-        /// cancel the close.
+        /// also keeps it open, as does a save that AddListTemplateFiles stops. An exception from
+        /// SaveFeatureChanges is only shown and does not cancel the close.
         /// </summary>
         void Dialog_FormClosing(object sender, FormClosingEventArgs e)
         {
@@ -493,7 +493,8 @@ namespace SPVisualDev.VSAddin.Dialogs
                     return;
                 }
 
-                SaveFeatureChanges();
+                if (!SaveFeatureChanges())
+                    e.Cancel = true;
             }
             catch (Exception ex)
             {
@@ -675,10 +676,10 @@ namespace SPVisualDev.VSAddin.Dialogs
         /// Order matters. Pending resource edits are saved first. Moved elements are then re-added
         /// under their new file, and files are generated for new elements. After that the
         /// feature-level values are copied across, and WriteContent runs last. A false result from
-        /// AddListTemplateFiles returns before the feature properties are copied and before
-        /// WriteContent, so nothing after that point is written.
+        /// AddListTemplateFiles returns false before the feature properties are copied and before
+        /// WriteContent, so nothing after that point is written and the dialog stays open.
         /// </summary>
-        void SaveFeatureChanges()
+        bool SaveFeatureChanges()
         {
             string skip_push_down = m_special_project.GetUserSettingsValue("SkipFilesPushDown");
 
@@ -722,7 +723,7 @@ namespace SPVisualDev.VSAddin.Dialogs
                     {
                         PropSheetListTemplate t_prop_listtempl = t_object as PropSheetListTemplate;
                         bool add_yes = AddListTemplateFiles(t_prop_listtempl, t_prop_listtempl.OriginalType.ToString());
-                        if (!add_yes) return;
+                        if (!add_yes) return false;
                     }
                     else if (t_type == "ContentType")
                     {
@@ -815,6 +816,7 @@ namespace SPVisualDev.VSAddin.Dialogs
             m_feature_manager.FeatureEventReceiverClass = m_main_info.ReceiverClass;
 
             m_feature_manager.WriteContent(false);
+            return true;
         }
 
         /// <summary>
@@ -1186,8 +1188,13 @@ namespace SPVisualDev.VSAddin.Dialogs
             if (Common.GetProjectGlobalConfigKey(m_feature_folder.ContainingProject, "WPCodeInFeatureFolder") == "True")
                 t_wp_items = element_folder;
             else
-                t_wp_items = Common.CreateProjectItemPath(element_folder.ContainingProject,
-                    Common.GetProjectGlobalConfigKey(element_folder.ContainingProject, "WebPartsNSsuffix").Replace(".", "\\") + "\\" + folder_name);
+            {
+                // Without a suffix the folder follows the default namespace.
+                string t_wp_nssuffix = Common.GetProjectGlobalConfigKey(element_folder.ContainingProject, "WebPartsNSsuffix");
+                if (string.IsNullOrEmpty(t_wp_nssuffix))
+                    t_wp_nssuffix = "UI.Webparts";
+                t_wp_items = Common.CreateProjectItemPath(element_folder.ContainingProject, t_wp_nssuffix.Replace(".", "\\") + "\\" + folder_name);
+            }
 
             try
             {
