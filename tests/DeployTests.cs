@@ -195,6 +195,16 @@ namespace SPVisualDev.Tests
             m_errors.Clear();
             Exec("DebugPage", @"SPProject\12\TEMPLATE\LAYOUTS\x\p.aspx", form => { });
             Assert.Contains("'http://otherhost/_layouts/x/p.aspx' is not a valid web application.", m_errors[0]);
+
+            // a stored target served over https is taken as well
+            m_errors.Clear();
+            Exec("SelectDebugTarget", "SPProject", form =>
+            {
+                ((SPVisualDev.VSAddin.Dialogs.DialogDebug)form).txtByPage.Text = "https://otherhost/sites/dev";
+                form.AcceptButton.PerformClick();
+            });
+            Exec("AttachDebugger", "SPProject", form => { });
+            Assert.Contains("'https://otherhost/sites/dev' is not a valid web application.", m_errors[0]);
         }
     }
 }

@@ -743,9 +743,12 @@ namespace SPVisualDev
 							DataRow dr = m_res_file_xml_doc.DataSet.Tables["data"].Rows.Find(resource_key);
 							if (dr == null)
 							{
-								// The values are taken by column position: the key, then an empty
-								// value.
-								m_res_file_xml_doc.DataSet.Tables["data"].Rows.Add(new string[] { resource_key, "" });
+								// The key and an empty value are set by column name, as a resx schema
+								// may put value and comment first.
+								DataRow new_row = m_res_file_xml_doc.DataSet.Tables["data"].NewRow();
+								new_row["name"] = resource_key;
+								new_row["value"] = "";
+								m_res_file_xml_doc.DataSet.Tables["data"].Rows.Add(new_row);
 								try
 								{
 									this.dgvGridView.ClearSelection();

@@ -152,10 +152,10 @@ namespace SPVisualDev.VSAddin
                 if (sWebURL == null) return; //dialog cancelled
             }
 
-            // Only http URLs are accepted here, so a stored https target is rejected as if nothing
+            // Only http and https URLs are accepted here; anything else is rejected as if nothing
             // were selected.
             if (String.IsNullOrEmpty(sWebURL) ||
-                !sWebURL.StartsWith("http://", StringComparison.OrdinalIgnoreCase))
+                !(sWebURL.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || sWebURL.StartsWith("https://", StringComparison.OrdinalIgnoreCase)))
             {
                 throw new Exception("No target selected.");
             }
@@ -217,6 +217,8 @@ namespace SPVisualDev.VSAddin
             {
                 bool bOK = ShowDebugTransportSelectorDialog();
                 if (!bOK) return; //Dialog cancelled
+                // The dialog stores the chosen transport, which polling then uses.
+                _debug_transport = Common.GetUserRegistryParam("DefaultDebugTransport", false);
             }
             
             bool bForceFirstCheck = false;

@@ -133,8 +133,8 @@ namespace SPVisualDev.VSAddin
         {
             List<DialogIncludedAssemblies.IncludeAssemblyStruct> return_value = new List<DialogIncludedAssemblies.IncludeAssemblyStruct>();
 
-            string includedassemblies = Common.GetProjectGlobalConfigKey(m_project, "IncludedAssemblies");
-            VSProject2 proj = (VSProject2)m_project.Object;
+            string includedassemblies = Common.GetProjectGlobalConfigKey(this.Project, "IncludedAssemblies");
+            VSProject2 proj = (VSProject2)this.Project.Object;
 
             // Names are lower-cased on both sides, so matching is case-insensitive. An empty key
             // gives one empty entry, which no reference name matches.
@@ -265,7 +265,7 @@ namespace SPVisualDev.VSAddin
             if(this.m_project == null)
                 throw new NullReferenceException("No project assigned.");
 
-            string path = (m_project.Properties.Item("LocalPath").Value).ToString() + "projsettings.xml";
+            string path = (this.Project.Properties.Item("LocalPath").Value).ToString() + "projsettings.xml";
 
             try
             {
@@ -273,7 +273,7 @@ namespace SPVisualDev.VSAddin
                 // that was loaded.
                 if (!File.Exists(path))
                 {
-                    path = (this.m_project.Properties.Item("LocalPath").Value).ToString() + "spvisualdev_proj.spvdinfo";
+                    path = (this.Project.Properties.Item("LocalPath").Value).ToString() + "spvisualdev_proj.spvdinfo";
                 }
 
                 m_user_settings_xml.Save(path);

@@ -188,7 +188,7 @@ namespace SPVisualDev.VSAddin.Dialogs
             treeNode23.Text = "Meeting Things To Bring list";
             treeNode24.Name = "212";
             treeNode24.Text = "Meeting Workspace Pages list";
-            treeNode25.Name = "310";
+            treeNode25.Name = "301";
             treeNode25.Text = "Blog Posts list";
             treeNode26.Name = "302";
             treeNode26.Text = "Blog Comments list";

@@ -765,14 +765,17 @@ namespace SPVisualDev.VSAddin.Dialogs
                             DataRow dr = m_res_file_xml_doc.DataSet.Tables["data"].Rows.Find(res_key);
                             if (dr == null)
                             {
-                                // The array fills the first two columns, which are taken to be
-                                // name and value. The value starts empty.
-                                m_res_file_xml_doc.DataSet.Tables["data"].Rows.Add(new string[] { res_key, "" });
+                                // The name and value columns are set by name, as a resx schema
+                                // may put value and comment first. The value starts empty.
+                                DataRow new_row = m_res_file_xml_doc.DataSet.Tables["data"].NewRow();
+                                new_row["name"] = res_key;
+                                new_row["value"] = "";
+                                m_res_file_xml_doc.DataSet.Tables["data"].Rows.Add(new_row);
                                 this.dgvGridView.ClearSelection();
                                 foreach (DataGridViewRow r in this.dgvGridView.Rows)
                                 {
                                     // Selects the new row so that pressing Select returns it.
-                                    if (r.Cells[0].Value.ToString() == res_key)
+                                    if (r.Cells["name"].Value.ToString() == res_key)
                                     {
                                         r.Selected = true;
                                         break;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using EnvDTE;
 
@@ -273,7 +274,7 @@ namespace SPVisualDev.VSAddin.Dialogs
             {
                 XmlDocument input = (XmlDocument)manifest.Clone();
                 XmlNamespaceManager ns = EventNamespaces(input);
-                foreach (XmlNode receiver in input.SelectNodes("//ns:Receiver[starts-with(ns:Assembly, '" + assembly + "')] | //spe:Receiver[starts-with(spe:Assembly, '" + assembly + "')]", ns))
+                foreach (XmlNode receiver in input.SelectNodes("//ns:Receiver[starts-with(ns:Assembly, '" + assembly + "')] | //spe:Receiver[starts-with(spe:Assembly, '" + assembly + "')]", ns).Cast<XmlNode>().ToList())
                     receiver.ParentNode.RemoveChild(receiver);
                 string[] result = Common.RefreshEventReceivers(m_feature_xml.OuterXml, input.OuterXml, Common.GetTargetPath(project), m_feature_folder.Name, FeatureID);
                 if (result == null) return;
@@ -340,7 +341,7 @@ namespace SPVisualDev.VSAddin.Dialogs
         private static void MergeReceivers(XmlDocument Manifest, XmlDocument Result)
         {
             XmlNamespaceManager ns = EventNamespaces(Manifest);
-            foreach (XmlNode receivers in Manifest.SelectNodes("ns:Elements/ns:Receivers", ns))
+            foreach (XmlNode receivers in Manifest.SelectNodes("ns:Elements/ns:Receivers", ns).Cast<XmlNode>().ToList())
                 Manifest.DocumentElement.RemoveChild(receivers);
             foreach (XmlNode receivers in Result.SelectNodes("ns:Elements/ns:Receivers", EventNamespaces(Result)))
                 Manifest.DocumentElement.AppendChild(Manifest.ImportNode(receivers, true));

@@ -746,6 +746,7 @@ namespace SPVisualDev.VSAddin.Dialogs.PropertySheets
                 // their numbers in the XML. Values that are neither numbers nor member names,
                 // including an empty attribute, are left untouched.
                 XmlElement xe = base.PropXmlNode;
+                if (xe == null) return null;
                 try
                 {
                     int.Parse(xe.GetAttribute("TemplateType"));
